@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class ActionStateItems
+{
+	public List<ActionStateChecks> items = new List<ActionStateChecks>();
+
+	public void UpdateItems(List<bool> inItems)
+	{
+		if (items.Count != inItems.Count)
+		{
+			Debug.Log("Invalid inItem count!");
+		}
+
+		for (int i = 0; i < items.Count && i < inItems.Count; i++)
+		{
+			items[i].State = inItems[i];
+		}
+	}
+}
