@@ -175,10 +175,9 @@ public class GameManager : MonoBehaviour
         IABInventory UnlockedItem = IAB_Manager.Instance.GetItem(Receipt.sku);
         int VIndice = VehicleManager.Instance.GetVehicleIDFromProductID(Receipt.sku);
 
-        string BikeName = VehicleManager.Instance.Vehicles[VIndice].BikeName;
-
         if (VIndice > 0)
         {
+            string BikeName = VehicleManager.Instance.Vehicles[VIndice].BikeName;
 
             MessagePopupManager.Instance.ShowMessage("Purchase Complete!", "Thanks for your purchase! [FFFF00]" + BikeName + "[-] is now unlocked!");
             VehicleManager.Instance.Vehicles[VIndice].IsUnlocked = true;
@@ -635,6 +634,8 @@ public class GameManager : MonoBehaviour
 
         yield return null;
 
+        foreach (UnfreezeManager Props in FindObjectsOfType<UnfreezeManager>()) Props.ShowAllPhysicalObjects();
+
         int TotalSpawnAttempts = 0;
         switch (ActiveMapID)
         {
@@ -750,6 +751,7 @@ public class GameManager : MonoBehaviour
         MissionManager.Instance.IsActiveInMission = false;
 
         TrafficLaneManager.Instance.DespawnAllTraffic();
+        foreach (UnfreezeManager Props in FindObjectsOfType<UnfreezeManager>()) Props.HideAllPhysicalObjects();
 
         if (Joystick_NGUI.Instance != null)
         {

@@ -113,7 +113,7 @@ public class Joystick_NGUI : MonoBehaviour
 
 		JoystickSprite.transform.localPosition = Position;
 
-		InputManager.Instance.SetAxis("Horizontal", PercentMovement.x);
-		InputManager.Instance.SetAxis("Vertical", PercentMovement.y);
+		InputManager.Instance.SetAxis("Horizontal_TouchInput", PercentMovement.x);
+		InputManager.Instance.SetAxis("Vertical_TouchInput", PercentMovement.y);
 	}
 }

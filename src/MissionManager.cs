@@ -710,9 +710,9 @@ public class MissionManager : MonoBehaviour
 		GoogleAnalytics.Instance.LogEvent("Mission Complete", "Mode: " + Instance.ActiveModeId + ", Level: " + Instance.ActiveMissionId, LastStarRating + " stars earned");
 		IncTotalPasses();
 
-		int PreMissionStarRating = GetStarRating();
+		int PreMissionStarRating = GetObtainedStarCount(ActiveModeId);
 		SetStarRating(ActiveModeId, ActiveMissionId, LastStarRating);
-		int PostMissionStarRating = GetStarRating();
+		int PostMissionStarRating = GetObtainedStarCount(ActiveModeId);
 		if(PreMissionStarRating < 8 && PostMissionStarRating >= 8)
 		{
 			MessagePopupManager.Instance.ShowMessage("New levels unlocked!", "You've earned enough stars to play the next set of missions!");

@@ -3,24 +3,6 @@ using System;
 using System.Collections.Generic;
 
 
-#region All Scriptable Objects & Setup Stuff
-[System.Serializable]
-public class SpawnPositions
-{
-    public List<Transform> FreeplaySpawns = new List<Transform>();
-
-    [System.Serializable]
-    public class MissionSpawnGrouping
-    {
-        public List<Transform> MissionSpawn = new List<Transform>();
-    };
-
-
-    public List<MissionSpawnGrouping> MissionSpawns = new List<MissionSpawnGrouping>();
-}
-
-#endregion
-
 #region NGUI Advertisements stuff
 
 [System.Serializable]
