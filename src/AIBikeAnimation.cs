@@ -70,7 +70,7 @@ public class AIBikeAnimation : MonoBehaviour {
 			Steer = Mathf.MoveTowards(Steer, 0, Time.deltaTime*10);
 		}
 
-		if (MissionManager.Instance.IsActiveInMission) {
+		if (!MissionManager.Instance.IsActiveFreeplay) {
 			var TargetDamageInMission = MissionManager.Instance.GetMissionData().TargetDamage;
 			// A TargetDamage of 0 or less means the mission sets no damage limit.
 			if (TargetDamageInMission > 0 && BikeScript.DamageAmount >= TargetDamageInMission) {
