@@ -61,10 +61,11 @@ public class TrafficLaneManager : MonoBehaviour
 		{
 			List<Vector3> Waypoints = Traffic.Waypoints;
 			int NextId = Traffic.Lane.WaypointIds[Traffic.NextPoint];
-			if (ClosedIntersections.Contains(NextId) || IsBlocking(ActiveVehicle, Traffic.Car) || IsBlocking(ActiveAIVehicle, Traffic.Car))
+			Vector3 Target = Waypoints[NextId];
+			bool IsAtClosedIntersection = ClosedIntersections.Contains(NextId) && Vector3.Distance(Traffic.Car.position, Target) <= StopDistance;
+			if (IsAtClosedIntersection || IsBlocking(ActiveVehicle, Traffic.Car) || IsBlocking(ActiveAIVehicle, Traffic.Car))
 				continue;
 
-			Vector3 Target = Waypoints[NextId];
 			Traffic.Car.position = Vector3.MoveTowards(Traffic.Car.position, Target, Traffic.Lane.Speed * Time.deltaTime);
 			if (Traffic.Car.position == Target)
 			{

@@ -164,6 +164,7 @@ public class VehicleManager : MonoBehaviour
 	private void Update()
 	{
 		bool IsInGame = ScreenManager.Instance.IsIngame();
+		bool IsFlushFrame = false;
 		if (IsInGame)
 		{
 			VehicleData Data = GetActiveVehicle();
@@ -195,33 +196,7 @@ public class VehicleManager : MonoBehaviour
 					FuelManager.Instance.DrainFuel(DriveDistanceSinceLastFlush);
 				}
 
-				// Check for unlockable bikes
-				for (int i = 0; i < Vehicles.Count; ++i)
-				{
-					// Must be locked and we need to meet a condition
-					if (!Vehicles[i].IsUnlocked && CanUseVehicle(i))
-					{
-						// New vehicle unlocked!
-						Vehicles[i].IsUnlocked = true;
-						
-						// Split based on level status!
-						if (IsInGame)
-						{
-							IngameMessageManager.Instance.ShowMessage("New bike unlocked!\n" + Vehicles[i].BikeName, 5.0f, 1.0f);
-							GameManager.Instance.SetIngameBikeSelectFlashState(true);
-						}
-						else
-						{
-							MessagePopupManager.Instance.ShowMessage("New bike unlocked!", Vehicles[i].BikeName + " has been unlocked!");
-						}
-
-						// Seconds since GameManager.EpochStart in UTC, truncated to int.
-						SaveDataManager.Instance.PlayerVehicleData[i].UnlockTimestamp = (int)(System.DateTime.UtcNow - GameManager.Instance.EpochStart).TotalSeconds;
-						SaveDataManager.Instance.SaveSingle(SaveDataManager.SaveDataTypes.SavedData_VehicleData);
-
-						SoundManager.Instance.PlaySound(SoundManager.SoundList.BikeUnlock);
-					}
-				}
+				IsFlushFrame = true;
 
 				// Cleared so the next batch only sums frames after this flush.
 				DriveDistanceSinceLastFlush = 0.0f;
@@ -231,6 +206,38 @@ public class VehicleManager : MonoBehaviour
 			// The counter resets to 0 before this increment, so the first flush waits 11 frames
 			// and later flushes come every 10.
 			++FramesSinceLastFlush;
+		}
+
+		// Out of a level too, where a mission's stars unlock bikes
+		if (IsFlushFrame || !IsInGame)
+		{
+			// Check for unlockable bikes
+			for (int i = 0; i < Vehicles.Count; ++i)
+			{
+				// Must be locked and we need to meet a condition
+				if (!Vehicles[i].IsUnlocked && CanUseVehicle(i))
+				{
+					// New vehicle unlocked!
+					Vehicles[i].IsUnlocked = true;
+					
+					// Split based on level status!
+					if (IsInGame)
+					{
+						IngameMessageManager.Instance.ShowMessage("New bike unlocked!\n" + Vehicles[i].BikeName, 5.0f, 1.0f);
+						GameManager.Instance.SetIngameBikeSelectFlashState(true);
+					}
+					else
+					{
+						MessagePopupManager.Instance.ShowMessage("New bike unlocked!", Vehicles[i].BikeName + " has been unlocked!");
+					}
+
+					// Seconds since GameManager.EpochStart in UTC, truncated to int.
+					SaveDataManager.Instance.PlayerVehicleData[i].UnlockTimestamp = (int)(System.DateTime.UtcNow - GameManager.Instance.EpochStart).TotalSeconds;
+					SaveDataManager.Instance.SaveSingle(SaveDataManager.SaveDataTypes.SavedData_VehicleData);
+
+					SoundManager.Instance.PlaySound(SoundManager.SoundList.BikeUnlock);
+				}
+			}
 		}
 	}
 
