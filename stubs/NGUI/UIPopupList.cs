@@ -83,7 +83,6 @@ public class EventDelegate
 
 	Callback mCallback;
 
-	public EventDelegate() { }
 	public EventDelegate(Callback callback) { mCallback = callback; }
 
 	public static EventDelegate Add(List<EventDelegate> list, Callback callback)

@@ -33,7 +33,6 @@ public abstract class UIRect : MonoBehaviour
 
 	public abstract float alpha { get; set; }
 	public GameObject cachedGameObject { get { return gameObject; } }
-	public Transform cachedTransform { get { return transform; } }
 
 	public void UpdateAnchors() { OnAnchor(); }
 	public void ResetAndUpdateAnchors() { OnAnchor(); }

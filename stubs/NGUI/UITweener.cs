@@ -3,39 +3,19 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
+	public enum Style { Once, PingPong = 2 }
 
 	public Style style = Style.Once;
 	public float duration = 1f;
-	public float delay;
 
 	float mFactor;
 	float mDirection = 1f;
-	bool mStarted;
-	float mStartTime;
-
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); OnUpdate(mFactor); }
-	}
 
 	protected void Update()
 	{
-		if (!mStarted)
-		{
-			mStarted = true;
-			mStartTime = Time.unscaledTime + delay;
-		}
-		if (Time.unscaledTime < mStartTime) return;
-
 		mFactor += (duration > 0f ? Time.unscaledDeltaTime / duration : 1f) * mDirection;
 
-		if (style == Style.Loop && mFactor > 1f)
-		{
-			mFactor -= Mathf.Floor(mFactor);
-		}
-		else if (style == Style.PingPong && (mFactor > 1f || mFactor < 0f))
+		if (style == Style.PingPong && (mFactor > 1f || mFactor < 0f))
 		{
 			mFactor = mFactor > 1f ? 2f - mFactor : -mFactor;
 			mDirection = -mDirection;
@@ -59,7 +39,6 @@ public abstract class UITweener : MonoBehaviour
 
 	public void ResetToBeginning()
 	{
-		mStarted = false;
 		mFactor = mDirection < 0f ? 1f : 0f;
 		OnUpdate(mFactor);
 	}

@@ -88,7 +88,6 @@ public class UILabel : UIWidget
 
 public class UISprite : UIWidget
 {
-	public string spriteName = string.Empty;
 }
 
 public class UITexture : UIWidget

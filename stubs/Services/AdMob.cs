@@ -6,9 +6,7 @@ namespace GoogleMobileAds.Api
 {
 	public class AdSize
 	{
-		public static readonly AdSize Banner = new AdSize(320, 50);
 		public static readonly AdSize MediumRectangle = new AdSize(300, 250);
-		public static readonly AdSize SmartBanner = new AdSize(-1, -2);
 
 		public int Width { get; private set; }
 		public int Height { get; private set; }
@@ -21,7 +19,7 @@ namespace GoogleMobileAds.Api
 
 		public override string ToString()
 		{
-			return this == SmartBanner ? "smart banner" : Width + "x" + Height;
+			return Width + "x" + Height;
 		}
 	}
 }

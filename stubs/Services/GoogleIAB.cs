@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class GoogleIAB
 {
-	public enum PurchaseType { Purchase, Subscription }
+	public enum PurchaseType { Purchase }
 
 	static GoogleIAB mInstance;
 	// What the store reported; never filled here.

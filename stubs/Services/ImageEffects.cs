@@ -5,15 +5,13 @@ namespace UnityStandardAssets.ImageEffects
 {
 	public class ImageEffectBase : MonoBehaviour
 	{
-		public Shader shader;
-
 		Material m_Material;
 
 		protected Material material
 		{
 			get
 			{
-				if (m_Material == null) m_Material = new Material(shader);
+				if (m_Material == null) m_Material = new Material();
 				return m_Material;
 			}
 		}

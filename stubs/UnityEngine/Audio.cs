@@ -6,13 +6,10 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; private set; }
-		public int samples { get; private set; }
-		public int frequency { get; private set; }
-		public int channels { get; private set; }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };
+			return new AudioClip { name = name, length = (float)lengthSamples / frequency };
 		}
 	}
 
@@ -21,7 +18,7 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool loop, mute, playOnAwake = true;
+		public bool loop, playOnAwake = true;
 		public float pitch = 1f, volume = 1f;
 		bool Playing, Paused;
 		float StartedAt, Position;
@@ -41,7 +38,6 @@ namespace UnityEngine
 			Position = 0f;
 			StartedAt = Time.realtimeSinceStartup;
 		}
-		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { }
 		public void Stop() { Playing = Paused = false; Position = 0f; }
 		public void Pause() { if (!isPlaying) return; Position = time; Playing = false; Paused = true; }
 		public void UnPause() { if (!Paused) return; Paused = false; Playing = true; StartedAt = Time.realtimeSinceStartup; }

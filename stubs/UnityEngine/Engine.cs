@@ -24,8 +24,6 @@ namespace UnityEngine
 		static List<GameObject> Building;
 		static float FixedAccumulator;
 
-		/// <summary>Exceptions thrown by game code during messages; logged and kept, as Unity keeps running.</summary>
-		public static readonly List<Exception> Exceptions = new List<Exception>();
 		public static event Action Resetting;
 
 		#region Entry
@@ -38,7 +36,6 @@ namespace UnityEngine
 			PendingStarts.Clear();
 			Coroutines.Clear();
 			PendingDestroys.Clear();
-			Exceptions.Clear();
 			Building = null;
 			FixedAccumulator = 0f;
 			Time.Reset();
@@ -144,7 +141,6 @@ namespace UnityEngine
 			{
 				FixedAccumulator -= Time.fixedDeltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
-				Time.fixedTime += Time.fixedDeltaTime;
 				CallAll("FixedUpdate");
 				Physics.Simulate(Time.fixedDeltaTime, LiveComponents<Rigidbody>(), LiveComponents<WheelCollider>());
 				ResumeCoroutines(C => C.Waiting is WaitForFixedUpdate);
@@ -233,8 +229,7 @@ namespace UnityEngine
 		internal static Component AddComponent(GameObject go, Type type)
 		{
 			foreach (RequireComponent Required in type.GetCustomAttributes<RequireComponent>(true))
-				foreach (Type R in new[] { Required.m_Type0, Required.m_Type1 })
-					if (R != null && go.GetComponent(R) == null) AddComponent(go, R);
+				if (go.GetComponent(Required.m_Type0) == null) AddComponent(go, Required.m_Type0);
 			Component C = (Component)Activator.CreateInstance(type, true);
 			Attach(go, C);
 			if (Building == null && !go.IsAsset && go.activeInHierarchy) Awaken(C);
@@ -318,8 +313,6 @@ namespace UnityEngine
 			foreach (Transform Child in root.Children.ToArray())
 				foreach (Transform T in Walk(Child)) yield return T;
 		}
-
-		internal static string PathOf(Transform t) { return t.Parent == null ? t.name : PathOf(t.Parent) + "/" + t.name; }
 		#endregion
 
 		#region Messages
@@ -360,7 +353,6 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException E)
 			{
-				Exceptions.Add(E.InnerException);
 				Debug.LogException(E.InnerException);
 				return null;
 			}
@@ -414,9 +406,9 @@ namespace UnityEngine
 			return C;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
-			foreach (Coroutine C in Coroutines) if (C.Owner == owner && (routine == null || C.Routines.Contains(routine))) C.Done = true;
+			foreach (Coroutine C in Coroutines) if (C.Owner == owner) C.Done = true;
 		}
 
 		static void StopCoroutines(GameObject go)
@@ -455,7 +447,6 @@ namespace UnityEngine
 				try { HasNext = Top.MoveNext(); }
 				catch (Exception E)
 				{
-					Exceptions.Add(E);
 					Debug.LogException(E);
 					c.Done = true;
 					return;

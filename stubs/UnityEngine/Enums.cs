@@ -6,28 +6,9 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Clear = 12,
 		Return = 13,
-		Pause = 19,
 		Escape = 27,
 		Space = 32,
-		Exclaim = 33,
-		DoubleQuote = 34,
-		Hash = 35,
-		Dollar = 36,
-		Percent = 37,
-		Ampersand = 38,
-		Quote = 39,
-		LeftParen = 40,
-		RightParen = 41,
-		Asterisk = 42,
-		Plus = 43,
-		Comma = 44,
-		Minus = 45,
-		Period = 46,
-		Slash = 47,
 		Alpha0 = 48,
 		Alpha1 = 49,
 		Alpha2 = 50,
@@ -38,19 +19,6 @@ namespace UnityEngine
 		Alpha7 = 55,
 		Alpha8 = 56,
 		Alpha9 = 57,
-		Colon = 58,
-		Semicolon = 59,
-		Less = 60,
-		Equals = 61,
-		Greater = 62,
-		Question = 63,
-		At = 64,
-		LeftBracket = 91,
-		Backslash = 92,
-		RightBracket = 93,
-		Caret = 94,
-		Underscore = 95,
-		BackQuote = 96,
 		A = 97,
 		B = 98,
 		C = 99,
@@ -77,73 +45,12 @@ namespace UnityEngine
 		X = 120,
 		Y = 121,
 		Z = 122,
-		Delete = 127,
-		Keypad0 = 256,
-		Keypad1 = 257,
-		Keypad2 = 258,
-		Keypad3 = 259,
-		Keypad4 = 260,
-		Keypad5 = 261,
-		Keypad6 = 262,
-		Keypad7 = 263,
-		Keypad8 = 264,
-		Keypad9 = 265,
-		KeypadPeriod = 266,
-		KeypadDivide = 267,
-		KeypadMultiply = 268,
-		KeypadMinus = 269,
-		KeypadPlus = 270,
-		KeypadEnter = 271,
-		KeypadEquals = 272,
 		UpArrow = 273,
 		DownArrow = 274,
 		RightArrow = 275,
 		LeftArrow = 276,
-		Insert = 277,
-		Home = 278,
-		End = 279,
-		PageUp = 280,
-		PageDown = 281,
-		F1 = 282,
-		F2 = 283,
-		F3 = 284,
-		F4 = 285,
-		F5 = 286,
-		F6 = 287,
-		F7 = 288,
-		F8 = 289,
-		F9 = 290,
-		F10 = 291,
-		F11 = 292,
-		F12 = 293,
-		F13 = 294,
-		F14 = 295,
-		F15 = 296,
-		Numlock = 300,
-		CapsLock = 301,
-		ScrollLock = 302,
 		RightShift = 303,
 		LeftShift = 304,
-		RightControl = 305,
-		LeftControl = 306,
-		RightAlt = 307,
-		LeftAlt = 308,
-		LeftCommand = 310,
-		LeftWindows = 311,
-		RightWindows = 312,
-		AltGr = 313,
-		Help = 315,
-		Print = 316,
-		SysReq = 317,
-		Break = 318,
-		Menu = 319,
-		Mouse0 = 323,
-		Mouse1 = 324,
-		Mouse2 = 325,
-		Mouse3 = 326,
-		Mouse4 = 327,
-		Mouse5 = 328,
-		Mouse6 = 329,
 		JoystickButton0 = 330,
 		JoystickButton1 = 331,
 		JoystickButton2 = 332,
@@ -164,43 +71,20 @@ namespace UnityEngine
 		JoystickButton17 = 347,
 		JoystickButton18 = 348,
 		JoystickButton19 = 349,
-		Joystick1Button0 = 350,
-		Joystick1Button1 = 351,
-		Joystick1Button2 = 352,
-		Joystick1Button3 = 353,
-		Joystick1Button4 = 354,
-		Joystick1Button5 = 355,
-		Joystick1Button6 = 356,
-		Joystick1Button7 = 357,
-		Joystick1Button8 = 358,
-		Joystick1Button9 = 359,
-		Joystick1Button10 = 360,
-		Joystick1Button11 = 361,
-		Joystick1Button12 = 362,
-		Joystick1Button13 = 363,
-		Joystick1Button14 = 364,
-		Joystick1Button15 = 365,
-		Joystick1Button16 = 366,
-		Joystick1Button17 = 367,
-		Joystick1Button18 = 368,
-		Joystick1Button19 = 369,
 	}
 
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-	public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
+	public enum ForceMode { Force = 0, VelocityChange = 2, Acceleration = 5 }
+	public enum RigidbodyInterpolation { None = 0, Interpolate = 1 }
 	[Flags]
-	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
-	public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126 }
 	public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, LeftHand = 2, RightHand = 3 }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGB24 = 3 }
 
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-	public class PropertyAttribute : Attribute { }
-	public class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-	public class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute(float height = 8f) { this.height = height; } }
-	public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	public class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+	public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+	public class SpaceAttribute : Attribute { }
+	public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
 	public sealed class ContextMenu : Attribute { public readonly string menuItem; public ContextMenu(string itemName) { menuItem = itemName; } }
 	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
@@ -208,8 +92,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 	}
 }

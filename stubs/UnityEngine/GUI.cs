@@ -17,7 +17,6 @@ namespace UnityEngine
 		public int fontSize;
 		public GUIStyleState normal = new GUIStyleState();
 		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { fontSize = other.fontSize; normal.textColor = other.normal.textColor; }
 		public GUIStyle(string styleName) { }
 		public Vector2 CalcSize(GUIContent content)
 		{
@@ -44,10 +43,8 @@ namespace UnityEngine
 
 		public static void Press(string text) { Pressed.Add(text); }
 
-		public static void Label(Rect position, string text) { Drawing.Add(text); }
 		public static void Label(Rect position, string text, GUIStyle style) { Drawing.Add(text); }
 		public static void Box(Rect position, GUIContent content) { if (!string.IsNullOrEmpty(content.text)) Drawing.Add(content.text); }
-		public static bool Button(Rect position, string text) { return Button(position, text, null); }
 		public static bool Button(Rect position, string text, GUIStyle style)
 		{
 			Drawing.Add("[" + text + "]");

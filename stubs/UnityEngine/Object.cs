@@ -13,7 +13,6 @@ namespace UnityEngine
 		string ObjectName = string.Empty;
 
 		public virtual string name { get { return ObjectName; } set { ObjectName = value; } }
-		public int GetInstanceID() { return Id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.Destroyed; }
@@ -26,7 +25,6 @@ namespace UnityEngine
 		public static Object Instantiate(Object original) { return Engine.Clone(original, null, false, Vector3.zero, Quaternion.identity); }
 		public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, parent, false, Vector3.zero, Quaternion.identity); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, null, true, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Engine.Clone(original, parent, true, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
@@ -37,7 +35,6 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Object { T[] Found = FindObjectsOfType<T>(); return Found.Length > 0 ? Found[0] : null; }
 		public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
-		public static Object FindObjectOfType(Type type) { Object[] Found = FindObjectsOfType(type); return Found.Length > 0 ? Found[0] : null; }
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			List<Object> Found = new List<Object>();
@@ -62,7 +59,6 @@ namespace UnityEngine
 		public int layer;
 		public string tag { get { return Tag; } set { Tag = value ?? "Untagged"; } }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
@@ -73,7 +69,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return SelfTransform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return ActiveSelf; } }
 		public bool activeInHierarchy { get { return ActiveSelf && (SelfTransform.parent == null || SelfTransform.parent.gameObject.activeInHierarchy); } }
 		public void SetActive(bool value) { Engine.SetActive(this, value); }
@@ -108,22 +103,6 @@ namespace UnityEngine
 		}
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { Engine.Send(this, methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { Engine.Send(this, methodName, null); }
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			Engine.Send(this, methodName, parameter);
-			for (int i = 0; i < SelfTransform.childCount; i++) SelfTransform.GetChild(i).gameObject.BroadcastMessage(methodName, parameter, options);
-		}
-
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject Go in Engine.SceneObjects())
-			{
-				if (!Go.activeInHierarchy) continue;
-				if (name.Contains("/") ? Engine.PathOf(Go.transform).EndsWith(name.TrimStart('/')) : Go.name == name) return Go;
-			}
-			return null;
-		}
 	}
 
 	public class Component : Object
@@ -135,14 +114,10 @@ namespace UnityEngine
 		public override string name { get { return Owner != null ? Owner.name : base.name; } set { if (Owner != null) Owner.name = value; else base.name = value; } }
 		public string tag { get { return Owner.tag; } set { Owner.tag = value; } }
 		public bool CompareTag(string tag) { return Owner.CompareTag(tag); }
-		public Component GetComponent(Type type) { return Owner.GetComponent(type); }
 		public T GetComponent<T>() { return Owner.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return Owner.GetComponents<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return Owner.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Owner.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return Owner.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { Owner.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { Owner.BroadcastMessage(methodName, parameter, options); }
 	}
 
 	public class Behaviour : Component
@@ -154,19 +129,11 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout = true;
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Done = true; }
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, routine); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-		public static void print(object message) { Debug.Log(message); }
+		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 	}
 
-	public class ScriptableObject : Object { }
-
-	public class YieldInstruction { }
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour Owner;
 		internal readonly Stack<IEnumerator> Routines = new Stack<IEnumerator>();
@@ -176,9 +143,9 @@ namespace UnityEngine
 		internal bool Done;
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction { internal float Seconds; public WaitForSeconds(float seconds) { Seconds = seconds; } }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
+	public sealed class WaitForSeconds { internal float Seconds; public WaitForSeconds(float seconds) { Seconds = seconds; } }
+	public sealed class WaitForEndOfFrame { }
+	public sealed class WaitForFixedUpdate { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
@@ -195,13 +162,11 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return Time.realtimeSinceStartup < WaitEnd; } }
 	}
 
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation = true;
 	}
 
-	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+	public enum SendMessageOptions { RequireReceiver = 0 }
 	public enum Space { World = 0, Self = 1 }
 }

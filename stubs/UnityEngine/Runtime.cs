@@ -15,11 +15,8 @@ namespace UnityEngine
 		static float Scale = 1f, FixedDelta = 0.02f;
 		public static float time { get; private set; }
 		public static float deltaTime { get; internal set; }
-		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float fixedTime { get; internal set; }
-		public static float timeSinceLevelLoad { get { return time; } }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get { return Scale; } set { Scale = Mathf.Max(0f, value); } }
 		public static float fixedDeltaTime { get { return FixedDelta; } set { FixedDelta = Mathf.Max(0.0001f, value); } }
@@ -27,7 +24,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			Scale = 1f; FixedDelta = 0.02f;
-			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = 0f;
+			time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
 			frameCount = 0;
 		}
 
@@ -36,7 +33,6 @@ namespace UnityEngine
 			frameCount++;
 			realtimeSinceStartup += dt;
 			unscaledDeltaTime = dt;
-			unscaledTime += dt;
 			deltaTime = dt * Scale;
 			time += deltaTime;
 		}
@@ -61,15 +57,12 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return Held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return Down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return WasHeld.Contains(key) && !Held.Contains(key); }
 		public static float GetAxis(string axisName) { float V; return Axes.TryGetValue(axisName, out V) ? V : 0f; }
 		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 		public static bool GetButton(string buttonName) { return GetAxis(buttonName) != 0f; }
 		public static bool GetButtonDown(string buttonName) { return ButtonsDown.Contains(buttonName); }
 		public static string[] GetJoystickNames() { return (string[])Joysticks.Clone(); }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && MouseUp; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButton(int button) { return false; }
 
 		internal static void BeginFrame()
 		{
@@ -116,8 +109,6 @@ namespace UnityEngine
 		internal static void Reset() { width = 1280; height = 720; dpi = 320f; sleepTimeout = SleepTimeout.SystemSetting; }
 	}
 
-	public enum RuntimePlatform { Android = 11 }
-
 	public static class Application
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -126,8 +117,6 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; }
 		public static bool runInBackground { get; set; }
 		public static string identifier { get; set; }
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static string persistentDataPath
 		{
 			get
@@ -147,7 +136,6 @@ namespace UnityEngine
 		}
 
 		public static void RegisterLogCallback(LogCallback handler) { Handler = handler; }
-		public static void Quit() { Engine.Quit(); }
 
 		internal static void Reset()
 		{
@@ -178,8 +166,6 @@ namespace UnityEngine
 		public static void LogError(object message) { Write(LogType.Error, Convert.ToString(message), Trace()); }
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? string.Empty); }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f) { }
 	}
 
 	public static class PlayerPrefs
@@ -207,8 +193,6 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0f) { string V = Get(key, "float"); return V == null ? defaultValue : float.Parse(V, System.Globalization.CultureInfo.InvariantCulture); }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, "string") ?? defaultValue; }
 		public static bool HasKey(string key) { return Store.ContainsKey(key); }
-		public static void DeleteKey(string key) { Store.Remove(key); }
-		public static void DeleteAll() { Store.Clear(); }
 
 		public static void Save()
 		{
@@ -320,12 +304,6 @@ namespace UnityEngine
 		public static void SetLayerName(int layer, string name) { Names[layer] = name; }
 		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? Names[layer] ?? string.Empty : string.Empty; }
 		public static int NameToLayer(string layerName) { return Array.IndexOf(Names, layerName); }
-		public static int GetMask(params string[] layerNames)
-		{
-			int Result = 0;
-			foreach (string Name in layerNames) { int Layer = NameToLayer(Name); if (Layer >= 0) Result |= 1 << Layer; }
-			return Result;
-		}
 
 		internal static void Reset()
 		{

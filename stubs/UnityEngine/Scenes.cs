@@ -30,16 +30,13 @@ namespace UnityEngine.AI
 
 	public struct NavMeshHit
 	{
-		public Vector3 position, normal;
-		public float distance;
-		public bool hit;
+		public Vector3 position;
 	}
 
 	public sealed class NavMeshPath
 	{
 		public Vector3[] corners = new Vector3[0];
 		public NavMeshPathStatus status = NavMeshPathStatus.PathInvalid;
-		public void ClearCorners() { corners = new Vector3[0]; }
 	}
 
 	public static class NavMesh
@@ -48,7 +45,7 @@ namespace UnityEngine.AI
 
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
 		{
-			hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, hit = true };
+			hit = new NavMeshHit { position = sourcePosition };
 			return true;
 		}
 

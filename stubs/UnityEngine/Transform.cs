@@ -35,14 +35,10 @@ namespace UnityEngine
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 
 		public Transform parent { get { return Parent; } set { SetParent(value, true); } }
-		public Transform root { get { Transform T = this; while (T.Parent != null) T = T.Parent; return T; } }
 		public int childCount { get { return Children.Count; } }
 		public Transform GetChild(int index) { return Children[index]; }
 		public IEnumerator GetEnumerator() { return new List<Transform>(Children).GetEnumerator(); }
 		public int GetSiblingIndex() { return Parent == null ? 0 : Parent.Children.IndexOf(this); }
-		public void SetSiblingIndex(int index) { if (Parent == null) return; Parent.Children.Remove(this); Parent.Children.Insert(Mathf.Clamp(index, 0, Parent.Children.Count), this); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public bool IsChildOf(Transform parent) { for (Transform T = this; T != null; T = T.Parent) if (T == parent) return true; return false; }
 
 		public void SetParent(Transform parent) { SetParent(parent, true); }
 		public void SetParent(Transform parent, bool worldPositionStays)
@@ -58,29 +54,14 @@ namespace UnityEngine
 			}
 		}
 
-		public Transform Find(string name)
-		{
-			Transform Current = this;
-			foreach (string Part in name.Split('/'))
-			{
-				Transform Next = null;
-				foreach (Transform Child in Current.Children) if (Child.name == Part) { Next = Child; break; }
-				if (Next == null) return null;
-				Current = Next;
-			}
-			return Current;
-		}
-
 		public Vector3 TransformPoint(Vector3 point) { return position + rotation * Vector3.Scale(lossyScale, point); }
 		public Vector3 InverseTransformPoint(Vector3 point)
 		{
 			Vector3 S = lossyScale, P = Quaternion.Inverse(rotation) * (point - position);
 			return new Vector3(P.x / S.x, P.y / S.y, P.z / S.z);
 		}
-		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
-		public void Translate(Vector3 translation, Space relativeTo = Space.Self) { position += relativeTo == Space.Self ? TransformDirection(translation) : translation; }
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
 		{
 			if (relativeTo == Space.Self) localRotation = LocalRot * Quaternion.Euler(eulers);
@@ -92,8 +73,5 @@ namespace UnityEngine
 			if (relativeTo == Space.Self) rotation = rotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 		}
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp) { if (worldPosition != position) rotation = Quaternion.LookRotation(worldPosition - position, worldUp); }
 	}
 }
