@@ -409,7 +409,7 @@ public static class MainScene
 		Mp.OkLabel = Mp.OkContainer.GetComponentInChildren<UILabel>(true);
 		Cm.UnderwaterUIOverlay = Off(Sprite(UI, "Underwater").gameObject);
 
-		Transform Bikes = Go("Bikes").transform;
+		Transform Bikes = Go("PlayerBikes").transform;
 		for (int i = 0; i < 6; i++) Vm.Vehicles.Add(Bike(Bikes, i));
 		Missions(Mm, Gm);
 		Traffic(Tl);
