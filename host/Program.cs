@@ -45,13 +45,6 @@ public static class Program
 		return G;
 	}
 
-	static Component Body(string Name)
-	{
-		GameObject G = Find(Name);
-		Collider C = G.GetComponent<Collider>();
-		return C != null ? C : (Component)G.transform;
-	}
-
 	// A touch reaches an object that is seen and not under a later-drawn touch-blocking collider (an overlay or the popup).
 	static GameObject Touched(string Name)
 	{
@@ -97,9 +90,9 @@ public static class Program
 			case "click": Input.Click(new Vector3(F(A[1]), F(A[2]), 0)); break;
 			case "gui": GUI.Press(Rest); break;
 			case "trigger":
-			case "untrigger": Engine.Trigger(Body(A[1]), Body(A[2]), A[0] == "trigger"); break;
-			case "hit": Engine.Collide(Body(A[1]), Body(A[2]), F(A[3]), true); break;
-			case "unhit": Engine.Collide(Body(A[1]), Body(A[2]), 0, false); break;
+			case "untrigger": Engine.Trigger(Find(A[1]), Find(A[2]), A[0] == "trigger"); break;
+			case "hit": Engine.Collide(Find(A[1]), Find(A[2]), F(A[3]), true); break;
+			case "unhit": Engine.Collide(Find(A[1]), Find(A[2]), 0, false); break;
 			case "move": Find(A[1]).transform.position = new Vector3(F(A[2]), F(A[3]), F(A[4])); break;
 			case "menu":
 				if (!Engine.RunContextMenu(Find(A[1]), Rest.Substring(A[1].Length).Trim())) Console.WriteLine("no such menu entry");

@@ -56,6 +56,8 @@ namespace UnityEngine
 			List<GameObject> Created = Building;
 			try { build(); }
 			finally { Building = Outer; }
+			// Objects made inside another build wait for that build's end.
+			if (Outer != null) { Outer.AddRange(Created); return; }
 			foreach (GameObject Go in Created)
 			{
 				if (Go.Destroyed || Go.IsAsset || !Go.activeInHierarchy) continue;
@@ -85,7 +87,6 @@ namespace UnityEngine
 			do { Frame(); } while (Time.realtimeSinceStartup < End);
 		}
 
-		public static void Trigger(Component a, Component b, bool enter) { Trigger(a.gameObject, b.gameObject, enter); }
 		public static void Trigger(GameObject a, GameObject b, bool enter)
 		{
 			if (!CanTouch(a) || !CanTouch(b)) return;
@@ -94,7 +95,6 @@ namespace UnityEngine
 			SendToBody(b, Message, a.GetComponent<Collider>());
 		}
 
-		public static void Collide(Component a, Component b, float speed, bool enter) { Collide(a.gameObject, b.gameObject, speed, enter); }
 		public static void Collide(GameObject a, GameObject b, float speed, bool enter)
 		{
 			if (!CanTouch(a) || !CanTouch(b)) return;
@@ -157,7 +157,7 @@ namespace UnityEngine
 			GUI.BeginPass();
 			CallAll("OnGUI");
 			GUI.EndPass();
-			ResumeCoroutines(C => C.Waiting is WaitForEndOfFrame && C.WaitFrame < Time.frameCount + 1);
+			ResumeCoroutines(C => C.Waiting is WaitForEndOfFrame);
 			Input.EndFrame();
 		}
 
@@ -468,11 +468,8 @@ namespace UnityEngine
 		{
 			GameObject Source = original is GameObject ? (GameObject)original : ((Component)original).gameObject;
 			Dictionary<object, object> Map = new Dictionary<object, object>();
-			List<GameObject> Created = new List<GameObject>();
-			List<GameObject> Outer = Building;
-			Building = Created;
-			GameObject Root;
-			try
+			GameObject Root = null;
+			BuildScene(() =>
 			{
 				Root = CloneObject(Source.transform, Map);
 				Root.name = Source.name + "(Clone)";
@@ -480,10 +477,7 @@ namespace UnityEngine
 					if (Pair.Key is Component && !(Pair.Key is Transform)) CopyFields(Pair.Key, Pair.Value, Map);
 				if (parent != null) Reparent(Root.transform, parent);
 				if (placed) { Root.transform.position = position; Root.transform.rotation = rotation; }
-			}
-			finally { Building = Outer; }
-			if (Outer != null) Outer.AddRange(Created);
-			else foreach (GameObject Go in Created) if (!Go.Destroyed && Go.activeInHierarchy) foreach (Component C in Go.Components.ToList()) Awaken(C);
+			});
 			return original is GameObject ? (Object)Root : (Object)Map[original];
 		}
 
@@ -576,18 +570,18 @@ namespace UnityEngine
 			{
 				if (Pair.Value > Time.time) continue;
 				PendingDestroys.Remove(Pair);
-				DestroyNow(Pair.Key, true);
+				DestroyNow(Pair.Key);
 			}
 		}
 
-		internal static void DestroyNow(Object obj, bool messages)
+		internal static void DestroyNow(Object obj)
 		{
 			if (obj == null) return;
-			if (obj is Transform) { DestroyNow(((Transform)obj).gameObject, messages); return; }
+			if (obj is Transform) { DestroyNow(((Transform)obj).gameObject); return; }
 			if (obj is Component)
 			{
 				Component C = (Component)obj;
-				if (messages) Retire(C);
+				Retire(C);
 				C.Owner.Components.Remove(C);
 				MarkDestroyed(C);
 				return;
@@ -595,7 +589,7 @@ namespace UnityEngine
 			GameObject Go = obj as GameObject;
 			if (Go == null) { obj.Destroyed = true; return; }
 			List<Transform> All = Walk(Go.transform).ToList();
-			if (messages) foreach (Transform T in All) { StopCoroutines(T.gameObject); foreach (Component C in T.gameObject.Components.ToList()) Retire(C); }
+			foreach (Transform T in All) { StopCoroutines(T.gameObject); foreach (Component C in T.gameObject.Components.ToList()) Retire(C); }
 			if (Go.transform.Parent != null) Go.transform.Parent.Children.Remove(Go.transform);
 			foreach (Transform T in All) MarkDestroyed(T.gameObject);
 		}
