@@ -46,9 +46,11 @@ public class BikeControl : MonoBehaviour
 	private Quaternion BikeModelRotation;
 	private float WheelieAmount;
 	private int LastSkidIndex = -1;
+	// Signed forward speed in mph, negative when reversing.
+	private float ForwardSpeed;
 
-	// Forward speed in mph.
-	public float Speed { get; private set; }
+	// Speed in mph as the speedometer shows it, never negative.
+	public float Speed { get { return Mathf.Abs(ForwardSpeed); } }
 	public float Steer { get; private set; }
 	public float Wheelie { get; private set; }
 	public bool Crashed { get; set; }
@@ -64,7 +66,7 @@ public class BikeControl : MonoBehaviour
 	// The container is deactivated and reactivated when a level restarts.
 	private void OnEnable()
 	{
-		Speed = 0f;
+		ForwardSpeed = 0f;
 		Steer = 0f;
 		Wheelie = 0f;
 		WheelieAmount = 0f;
@@ -74,7 +76,7 @@ public class BikeControl : MonoBehaviour
 
 	private void Update()
 	{
-		Speed = transform.InverseTransformDirection(SelfRigidbody.velocity).z * MetresPerSecondToMph;
+		ForwardSpeed = transform.InverseTransformDirection(SelfRigidbody.velocity).z * MetresPerSecondToMph;
 
 		if (!ScreenManager.Instance.IsIngame() || Crashed)
 			return;
@@ -91,19 +93,19 @@ public class BikeControl : MonoBehaviour
 
 		// Throttle aims at its share of the top speed, the brake slows down then reverses slowly.
 		float TargetSpeed = (Accel >= 0f) ? TopSpeed * Accel : TopSpeed * 0.15f * Accel;
-		float Rate = (Accel < 0f && Speed > 0f) ? BrakeDeceleration : Acceleration;
-		if (Nitro > 0f && Speed < NitroTopSpeed)
+		float Rate = (Accel < 0f && ForwardSpeed > 0f) ? BrakeDeceleration : Acceleration;
+		if (Nitro > 0f && ForwardSpeed < NitroTopSpeed)
 		{
 			TargetSpeed = NitroTopSpeed;
 			Rate = Acceleration * 2f;
 		}
-		Speed = Mathf.MoveTowards(Speed, TargetSpeed, Rate * DeltaTime);
-		Speed = Mathf.MoveTowards(Speed, 0f, HandbrakeDeceleration * Handbrake * DeltaTime);
+		ForwardSpeed = Mathf.MoveTowards(ForwardSpeed, TargetSpeed, Rate * DeltaTime);
+		ForwardSpeed = Mathf.MoveTowards(ForwardSpeed, 0f, HandbrakeDeceleration * Handbrake * DeltaTime);
 
 		// Steering weakens towards the nitro top speed.
-		transform.Rotate(0f, Steer * TurnSpeed * Mathf.Lerp(1f, 0.3f, Mathf.Abs(Speed) / NitroTopSpeed) * DeltaTime, 0f);
+		transform.Rotate(0f, Steer * TurnSpeed * Mathf.Lerp(1f, 0.3f, Speed / NitroTopSpeed) * DeltaTime, 0f);
 
-		Vector3 Velocity = transform.forward * (Speed / MetresPerSecondToMph);
+		Vector3 Velocity = transform.forward * (ForwardSpeed / MetresPerSecondToMph);
 		if (!BikeTouchingGround)
 			Velocity.y = SelfRigidbody.velocity.y;
 		SelfRigidbody.velocity = Velocity;
@@ -111,7 +113,7 @@ public class BikeControl : MonoBehaviour
 		WheelieAmount = Mathf.MoveTowards(WheelieAmount, Mathf.Clamp01(Wheelie), 2f * DeltaTime);
 		BikeModel.localRotation = BikeModelRotation * Quaternion.Euler(-WheelieAngle * WheelieAmount, 0f, 0f);
 
-		if (BikeTouchingGround && Speed >= SkidMinSpeed && (Accel < 0f || Handbrake > 0f))
+		if (BikeTouchingGround && ForwardSpeed >= SkidMinSpeed && (Accel < 0f || Handbrake > 0f))
 			LastSkidIndex = Skidmarks.Instance.AddSkidMark(RearWheel.position, transform.up, Mathf.Max(-Accel, Handbrake), LastSkidIndex);
 		else
 			LastSkidIndex = -1;

@@ -94,8 +94,14 @@ public class JobTests1 : GameTest
 		Assert.Matches(@"^[1-9]\d* mph$", Text("Speed"));
 		Assert.NotEqual("0.00 miles", Text("Miles"));
 		Assert.InRange(Obj("Bike0").transform.eulerAngles.y, 10f, 350f);
-		Do("release Accelerate", "key S", "wait 0.2", "unkey S");
+		Do("release Accelerate", "key S", "wait 0.2");
 		Assert.True(Skidmarks.Instance.LastSkidmarkUID > 0);
+		// Reversing shows a positive speed and adds miles
+		Do("wait 3");
+		float Reversing = VehicleManager.Instance.TotalDriveDistanceSession;
+		Do("wait 2", "unkey S");
+		Assert.Matches(@"^[1-9]\d* mph$", Text("Speed"));
+		Assert.True(VehicleManager.Instance.TotalDriveDistanceSession > Reversing);
 		Do("move Bike0 0 0 1010");
 		Assert.True(Obj("Bike0").transform.position.z < -900);
 		Do("tap PauseButton", "tap QuitLevel");

@@ -143,6 +143,11 @@ public class JobTests2 : GameTest
 		Assert.Equal(0.05f, Fuel.Fuel);
 		Assert.Equal(1, GameManager.Instance.AnalyticsTotalRefuels);
 		Assert.Equal(1f, Time.timeScale);
+		// Reversing drains fuel like riding forward
+		Do("key S", "wait 4");
+		float Reversing = Fuel.Fuel;
+		Do("wait 3");
+		Assert.True(Fuel.Fuel < Reversing);
 	}
 
 	[Fact]
