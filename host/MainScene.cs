@@ -138,7 +138,12 @@ public static class MainScene
 
 	static Transform Scr(ST Type, string Name)
 	{
-		GameObject G = Off(Go(Name, UI));
+		return Scr(Type, Off(Go(Name, UI)));
+	}
+
+	// Components the screen holds before its highlight handler are updated before it, and so read the menu navigation first.
+	static Transform Scr(ST Type, GameObject G)
+	{
 		ScreenOptionHighlightHandler H = G.A<ScreenOptionHighlightHandler>();
 		H.ScreenType = Type;
 		Highlight = H.Buttons;
@@ -190,6 +195,8 @@ public static class MainScene
 		Sm = Go("ScreenManager").A<ScreenManager>();
 		GameManager Gm = Go("GameManager").A<GameManager>();
 		Gm.MainAudioMixer = Mixer;
+		// The Android TV build when GAME_ANDROID_TV is 1, else the phone build
+		Gm.IsAndroidTVBuild = Environment.GetEnvironmentVariable("GAME_ANDROID_TV") == "1";
 		Gm.MapObjects.AddRange(new GameObject[2]);
 		MissionManager Mm = Go("MissionManager").A<MissionManager>();
 		VehicleManager Vm = Go("VehicleManager").A<VehicleManager>();
@@ -279,8 +286,10 @@ public static class MainScene
 		Sm.LevelPageTemplate = PageTemplate();
 
 		// Bike select: labels and overlays, arrows and drag area; the turntable of bikes stands in the world
-		Transform Bs = Scr(ST.BikeSelect, "BikeScreen");
-		BikeSelectionHandler Bsh = Bs.gameObject.A<BikeSelectionHandler>();
+		// The controller's navigation browses the bikes, so BikeSelectionHandler reads it before the highlight
+		GameObject BikeScreen = Off(Go("BikeScreen", UI));
+		BikeSelectionHandler Bsh = BikeScreen.A<BikeSelectionHandler>();
+		Transform Bs = Scr(ST.BikeSelect, BikeScreen);
 		BikeSelectUpdater Bsu = Bs.gameObject.A<BikeSelectUpdater>();
 		Transform Stage = Go("BikeStage", null, new Vector3(0, 1000, 0)).transform;
 		Bsh.CameraTransform = Go("BikeStageCamera", Stage, new Vector3(0, 0.5f, -2)).transform;
@@ -322,8 +331,10 @@ public static class MainScene
 		Btn(Cs, "ChooseJoystick", "Joystick", BA.ControlJoystick);
 		Btn(Cs, "ChooseTilt", "Tilt", BA.ControlTilt);
 
-		// In-game HUD: labels, buttons, touch controls, mission widgets and messages
-		Transform Hud = Scr(ST.Ingame, "HUD");
+		// In-game HUD: labels, buttons, touch controls, mission widgets and messages; no controller highlight, the controller rides the bike
+		Transform Hud = Off(Go("HUD", UI)).transform;
+		Sm.Screens.Add(Hud.gameObject);
+		Highlight = new List<ScreenButtons>();
 		Vm.IngameSpeedometerLabel = Label(Hud, "Speed");
 		Vm.IngameTotalDriveDistanceLabel = Label(Hud, "Miles");
 		Ilm.SirenLabel = Label(Hud, "SirenLabel");

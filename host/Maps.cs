@@ -70,7 +70,6 @@ public static class Maps
 		Car.A<VehicleController>();
 		Car.A<VehicleDamage>();
 		Car.A<VehicleAudio>();
-		Car.A<WaterCollisionHandler>();
 		Car.A<VehicleHandler>().NitroLoop = MainScene.Snd(Car.transform, "ParkedCarNitro", 1, true);
 	}
 }

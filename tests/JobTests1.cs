@@ -314,7 +314,8 @@ public class JobTests1 : GameTest
 		PlayerPrefs.SetFloat("DriveDistance", 5f);
 		Restart();
 		FreeRide(0);
-		Do("tap HudBikes", "tap BikeRight", "tap ConfirmBike");
+		// A controller's d-pad browses the bikes and A picks the highlighted Select
+		Do("tap HudBikes", "plug Xbox 360 Controller", "key JoystickButton13", "unkey JoystickButton13", "key JoystickButton0", "unkey JoystickButton0");
 		Assert.True(On(ST.Ingame));
 		Assert.True(Obj("Bike1").activeSelf);
 		Assert.False(Obj("Bike0").activeSelf);

@@ -78,6 +78,13 @@ public class JobTests2 : GameTest
 		Assert.Equal(Color.white, Get<UISprite>("Play").color);
 		Do("key JoystickButton0", "unkey JoystickButton0");
 		Assert.True(On(ST.BikeSelect));
+		// In a level A and the d-pad ride the bike and press none of the HUD's buttons
+		Do("key JoystickButton6", "unkey JoystickButton6", "tap FreeRide0", "wait 3", "tap ChooseJoystick", "trigger Bike0Sensor Street0",
+			"key JoystickButton0", "key JoystickButton13", "wait 1", "unkey JoystickButton13", "unkey JoystickButton0");
+		Assert.True(On(ST.Ingame) && !On(ST.Pause));
+		Assert.InRange(Obj("Bike0").transform.eulerAngles.y, 10f, 350f);
+		Assert.Equal(0, CameraManager.Instance.CameraAngle);
+		Assert.False(Get<SirenHandler>("Bike0").SirenActive);
 
 		L = Log(() => Do("unplug"));
 		Assert.Contains("Toast: Controller disconnected! Now using touch for game input!", L);
@@ -299,6 +306,10 @@ public class JobTests2 : GameTest
 		Car.transform.rotation = Quaternion.Euler(-20, 0, -30);
 		Assert.Equal(-20f, Car.GetPitchDegrees(), 2);
 		Assert.Equal(-30f, Car.GetRollDegrees(), 2);
+		// The parked car in the water leaves the player's ride alone
+		FreeRide(0);
+		Do("trigger ParkedCar Water0");
+		Assert.True(On(ST.Ingame));
 	}
 
 	[Fact]
