@@ -592,7 +592,8 @@ public static class MainScene
 		Smoke.enabled = false;
 		Agent.ForwardStiffness = Agent.SidewaysStuffness = 1;
 		Agent.IsWantedPathTypeAI = true;
-		Agent.RayHitLayers = 1 << 8;
+		// Its sweep sees the player and the traffic
+		Agent.RayHitLayers = (1 << 8) | (1 << 10);
 		Agent.GeneratedPaths.Add(AIStart + new Vector3(0, 0, 150));
 		Agent.GeneratedPaths.Add(AIStart + new Vector3(0, 0, 300));
 		if (IsBike)

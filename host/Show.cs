@@ -80,6 +80,9 @@ public static class Show
 		if (V is LayerMask) return ((LayerMask)V).value.ToString();
 		if (V is float) return ((float)V).ToString("0.##", CultureInfo.InvariantCulture);
 		if (V is string) return "\"" + Flat((string)V) + "\"";
+		// A struct that doesn't print itself, such as a particle system's emission module: its public state
+		if (V.GetType().IsValueType && V.ToString() == V.GetType().ToString())
+			return "{" + string.Join(", ", V.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance).Select(M => M.Name + "=" + Read(V, M)).Where(S => !S.EndsWith("=\u0000"))) + "}";
 		if (V is IEnumerable)
 		{
 			string[] Items = ((IEnumerable)V).Cast<object>().Select(Text).ToArray();

@@ -186,6 +186,11 @@ public class JobTests1 : GameTest
 		Do("wait 1");
 		Assert.Equal("Escort (Near)", Text("ObjectiveText"));
 		Do("key W", "wait 0.1", "unkey W");
+		// The van's sweep sees a traffic car ahead and steers away from it
+		GameObject Car = Object.Instantiate(TrafficLaneManager.Instance.TrafficPrefabs[0], Obj("AIVan(Clone)").transform.position + new Vector3(2, 0, 10), Quaternion.identity);
+		Do("wait 0.25");
+		Assert.NotEqual(0f, Get<NavAgentTest>("AIVan(Clone)").RaycastHorizontalAdjustment);
+		Object.Destroy(Car);
 		MoveTo("Bike0", Obj("AIVan(Clone)").transform.position + Vector3.back * 60);
 		Assert.Equal("Escort (Mid)", Text("ObjectiveText"));
 		Trail("AIVan(Clone)", 60);
@@ -241,7 +246,7 @@ public class JobTests1 : GameTest
 		Assert.Equal(45f, Ai.DamageAmount);
 		Assert.False(Ai.SmokeParticles.emission.enabled);
 		Do("hit AIBike(Clone) Bike0 45", "unhit AIBike(Clone) Bike0");
-		Assert.True(Ai.SmokeParticles.emission.enabled);
+		Assert.Contains("emission={enabled=True}", Shown("AIBikeSmoke"));
 		Do("hit AIBike(Clone) Bike0 45");
 		Assert.True(Ai.Crashed);
 		Assert.Contains("AIBikeCrash", Shown());

@@ -191,7 +191,10 @@ public class JobTests2 : GameTest
 		Assert.Equal(Drawn + 2, GUI.Drawn.Count);
 		Do("gui Clear", "wait 0.05");
 		Assert.DoesNotContain("Log Crate0", Shown());
-		Do("gui Move", "gui Close", "wait 0.05");
+		Assert.Contains("[Close] at (1170, 60)", Shown());
+		Do("gui Move", "wait 0.05");
+		Assert.Contains("[Close] at (1170, 348)", Shown());
+		Do("gui Close", "wait 0.05");
 		Assert.Empty(GUI.Drawn);
 	}
 
@@ -318,7 +321,7 @@ public class JobTests2 : GameTest
 		Do("wait 0.5");
 		UnfreezeManager Props = Get<UnfreezeManager>("Props0");
 		Props.UnfreezeRigidbodies = new UnfreezeOnCollision[0];
-		string L = Log(() => Do("menu Props0 PopulateList", "menu Cleaner0 Remove Components", "menu GameManager Align Active Spawn Zones With Ground",
+		string L = Log(() => Do("move FreeSpawn0 0 3 -200", "menu Props0 PopulateList", "menu Cleaner0 Remove Components", "menu GameManager Align Active Spawn Zones With Ground",
 			"menu MissionManager Fix Collectable Ground Alignment (Map 0)", "menu MissionManager Fix Collectable Ground Alignment (Map 1)"));
 		Assert.DoesNotContain("no such menu entry", L);
 		Assert.Equal(3, Props.UnfreezeRigidbodies.Length);
@@ -326,9 +329,9 @@ public class JobTests2 : GameTest
 		Assert.Empty(Obj("Cleaner0").GetComponentsInChildren<Collider>());
 		Assert.Empty(Obj("Cleaner0").GetComponentsInChildren<MeshRenderer>());
 		Assert.NotNull(Obj("Cleaner0").GetComponent<RemoveAllComponentsFromChildren>());
-		// Nothing under the spawns and pickups for the alignment to snap them to
-		Assert.Equal(MainScene.FreeSpawn, Obj("FreeSpawn0").transform.position);
-		Assert.Equal(new Vector3(-140, 1.5f, -40), MissionManager.Instance.GetMissionData(0, 0).ItemSpawnLocations[0]);
+		// A spawn above the street and the pickups are put onto it (its top at y 0.05)
+		Assert.Equal(0.05f, Obj("FreeSpawn0").transform.position.y, 4);
+		Assert.Equal(1.55f, MissionManager.Instance.GetMissionData(0, 0).ItemSpawnLocations[0].y, 4);
 	}
 
 	[Fact]

@@ -146,8 +146,8 @@ public class MessageRuleTests : RuleTest
 		Assert.DoesNotContain("Repeated message clamped! x 5", GUI.Drawn);
 		for (int i = 0; i < 25; i++) Debug.Log("line " + i);
 		Do("wait 0.1");
-		Assert.Contains("[** Log line 5]", GUI.Drawn);
-		Assert.DoesNotContain(GUI.Drawn, T => T.EndsWith(" line 4]"));
+		Assert.Contains(GUI.Drawn, T => T.StartsWith("[** Log line 5]"));
+		Assert.DoesNotContain(GUI.Drawn, T => T.Contains(" line 4]"));
 		Do("gui Clear", "wait 0.1");
 		Assert.DoesNotContain(GUI.Drawn, T => T.Contains("line"));
 	}

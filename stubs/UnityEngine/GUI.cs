@@ -1,5 +1,6 @@
-// Stand-in for Unity's immediate-mode GUI: it records what OnGUI draws and reports a button pressed when the host names it.
+// Stand-in for Unity's immediate-mode GUI: it records what OnGUI draws, and where it draws buttons, and reports a button pressed when the host names it.
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -38,7 +39,7 @@ namespace UnityEngine
 		static readonly List<string> Pressed = new List<string>(), Claimed = new List<string>();
 		static readonly List<string> Drawing = new List<string>();
 		public static readonly GUISkin skin = new GUISkin();
-		/// <summary>The texts drawn by the last OnGUI pass.</summary>
+		/// <summary>The texts drawn by the last OnGUI pass; a button as "[text] at (x, y)".</summary>
 		public static readonly List<string> Drawn = new List<string>();
 
 		public static void Press(string text) { Pressed.Add(text); }
@@ -47,7 +48,7 @@ namespace UnityEngine
 		public static void Box(Rect position, GUIContent content) { if (!string.IsNullOrEmpty(content.text)) Drawing.Add(content.text); }
 		public static bool Button(Rect position, string text, GUIStyle style)
 		{
-			Drawing.Add("[" + text + "]");
+			Drawing.Add(string.Format(CultureInfo.InvariantCulture, "[{0}] at ({1:0}, {2:0})", text, position.x, position.y));
 			if (!Pressed.Contains(text) || Claimed.Contains(text)) return false;
 			Claimed.Add(text);
 			return true;

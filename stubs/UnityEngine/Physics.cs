@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics: bodies move by their velocities, wheels push their body; no gravity, no collision detection, casts hit nothing.
+// Stand-in for Unity's physics: bodies move by their velocities, wheels push their body; no gravity, no collision detection; rays and sphere casts hit box colliders.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -112,8 +112,47 @@ namespace UnityEngine
 	{
 		public const int DefaultRaycastLayers = -5;
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { hitInfo = new RaycastHit(); return false; }
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { hitInfo = new RaycastHit(); return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			return SphereCast(origin, 0f, direction, out hitInfo, maxDistance, layerMask);
+		}
+
+		// The nearest box collider (active, enabled, not a trigger, on a layer of the mask) that the ray, widened by the radius, meets within
+		// maxDistance; a box the cast starts in is not hit. The point is where the sphere touches the box's face.
+		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			hitInfo = new RaycastHit();
+			bool Hit = false;
+			direction = direction.normalized;
+			foreach (BoxCollider Box in Engine.LiveComponents<BoxCollider>())
+			{
+				if (!Box.enabled || Box.isTrigger || (layerMask & (1 << Box.gameObject.layer)) == 0) continue;
+				Transform T = Box.transform;
+				Vector3 O = Quaternion.Inverse(T.rotation) * (origin - T.position), D = Quaternion.Inverse(T.rotation) * direction;
+				Vector3 Size = Vector3.Scale(T.lossyScale, Box.size);
+				float[] Os = { O.x, O.y, O.z }, Ds = { D.x, D.y, D.z }, Half = { Mathf.Abs(Size.x) / 2f + radius, Mathf.Abs(Size.y) / 2f + radius, Mathf.Abs(Size.z) / 2f + radius };
+				float Enter = float.NegativeInfinity, Exit = Mathf.Infinity;
+				int Face = -1;
+				for (int i = 0; i < 3; i++)
+				{
+					if (Mathf.Abs(Ds[i]) < 1e-6f)
+					{
+						if (Mathf.Abs(Os[i]) > Half[i]) Exit = float.NegativeInfinity;
+						continue;
+					}
+					float Near = (-Mathf.Sign(Ds[i]) * Half[i] - Os[i]) / Ds[i], Far = (Mathf.Sign(Ds[i]) * Half[i] - Os[i]) / Ds[i];
+					if (Near > Enter) { Enter = Near; Face = i; }
+					Exit = Mathf.Min(Exit, Far);
+				}
+				if (Enter < 0f || Enter > Exit || Enter > maxDistance || (Hit && Enter >= hitInfo.distance)) continue;
+				float[] Normal = new float[3];
+				Normal[Face] = -Mathf.Sign(Ds[Face]);
+				hitInfo.distance = Enter;
+				hitInfo.point = origin + direction * Enter - T.rotation * new Vector3(Normal[0], Normal[1], Normal[2]) * radius;
+				Hit = true;
+			}
+			return Hit;
+		}
 
 		internal static void Simulate(float dt, List<Rigidbody> bodies, List<WheelCollider> wheels)
 		{
