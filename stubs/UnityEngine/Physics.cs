@@ -128,7 +128,7 @@ namespace UnityEngine
 			{
 				if (!Box.enabled || Box.isTrigger || (layerMask & (1 << Box.gameObject.layer)) == 0) continue;
 				Transform T = Box.transform;
-				Vector3 O = Quaternion.Inverse(T.rotation) * (origin - T.position), D = Quaternion.Inverse(T.rotation) * direction;
+				Vector3 O = T.InverseTransformDirection(origin - T.position), D = T.InverseTransformDirection(direction);
 				Vector3 Size = Vector3.Scale(T.lossyScale, Box.size);
 				float[] Os = { O.x, O.y, O.z }, Ds = { D.x, D.y, D.z }, Half = { Mathf.Abs(Size.x) / 2f + radius, Mathf.Abs(Size.y) / 2f + radius, Mathf.Abs(Size.z) / 2f + radius };
 				float Enter = float.NegativeInfinity, Exit = Mathf.Infinity;
