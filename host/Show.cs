@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -53,11 +54,15 @@ public static class Show
 		foreach (Component C in G.GetComponents<Component>())
 		{
 			if (C is Transform) continue;
-			var Members = C.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance)
-				.Where(M => M.DeclaringType != typeof(Object) && M.DeclaringType != typeof(Component) && M.DeclaringType != typeof(MonoBehaviour))
-				.Select(M => M.Name + "=" + Read(C, M)).Where(S => !S.EndsWith("=\u0000"));
-			Console.WriteLine("  " + C.GetType().Name + ": " + string.Join(", ", Members));
+			Console.WriteLine("  " + C.GetType().Name + ": " + State(C, C.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance)
+				.Where(M => M.DeclaringType != typeof(Object) && M.DeclaringType != typeof(Component) && M.DeclaringType != typeof(MonoBehaviour))));
 		}
+	}
+
+	// The members that can be read, as "name=value"
+	static string State(object O, IEnumerable<MemberInfo> Members)
+	{
+		return string.Join(", ", Members.Select(M => M.Name + "=" + Read(O, M)).Where(S => !S.EndsWith("=\u0000")));
 	}
 
 	static string Read(object O, MemberInfo M)
@@ -82,7 +87,7 @@ public static class Show
 		if (V is string) return "\"" + Flat((string)V) + "\"";
 		// A struct that doesn't print itself, such as a particle system's emission module: its public state
 		if (V.GetType().IsValueType && V.ToString() == V.GetType().ToString())
-			return "{" + string.Join(", ", V.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance).Select(M => M.Name + "=" + Read(V, M)).Where(S => !S.EndsWith("=\u0000"))) + "}";
+			return "{" + State(V, V.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance)) + "}";
 		if (V is IEnumerable)
 		{
 			string[] Items = ((IEnumerable)V).Cast<object>().Select(Text).ToArray();

@@ -72,7 +72,7 @@ public class BikeAnimation : MonoBehaviour
 				Grounded = false;
 		}
 
-		SelfAnimator.SetFloat("speed", Mathf.Abs(BikeScript.Speed));
+		SelfAnimator.SetFloat("speed", BikeScript.Speed);
 		SelfAnimator.SetFloat("right", Steer);
 		SelfAnimator.SetBool("grounded", Grounded);
 		SelfAnimator.SetFloat("wheelie", BikeScript.Wheelie);
@@ -101,7 +101,7 @@ public class BikeAnimation : MonoBehaviour
 			return;
 
 		float Lean = Mathf.Abs(Mathf.DeltaAngle(0f, SelfBike.eulerAngles.z));
-		bool IsCrash = IsStreet ? Lean > StreetFallOffAngle : EasierFallOff ? Lean > EasierFallOffAngle : Mathf.Abs(BikeScript.Speed) > CrashSpeed;
+		bool IsCrash = IsStreet ? Lean > StreetFallOffAngle : EasierFallOff ? Lean > EasierFallOffAngle : BikeScript.Speed > CrashSpeed;
 		if (IsCrash)
 			DoCrash();
 	}
