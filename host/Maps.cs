@@ -58,6 +58,7 @@ public static class Maps
 			GameObject Part = MainScene.Go("Cleaner" + m + "_" + k, Cleaner.transform);
 			Part.A<BoxCollider>();
 			Part.A<MeshRenderer>();
+			Part.SetActive(k == 0);
 		}
 		if (m != 0) return;
 

@@ -96,6 +96,7 @@ public class CameraManager : MonoBehaviour
 				{
 					SoundManager.Instance.PauseSound(SoundManager.SoundList.MenuMusic);
 				}
+				SetCameraAngle(CameraAngle, false);
 			}break;
 		}
 	}

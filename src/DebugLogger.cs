@@ -89,14 +89,16 @@ public class DebugLogger : MonoBehaviour
 	private void RegisterLogCallback()
 	{
 		// Unity keeps one log handler here, so registering replaces any other, and unlinking
-		// clears it for everyone.
-		Application.RegisterLogCallback( HandleHandleLogCallbackhandler );
+		// clears it for everyone; a second copy being destroyed leaves it to Instance.
+		if ( Instance == this )
+			Application.RegisterLogCallback( HandleHandleLogCallbackhandler );
 	}
 	
 	
 	private void UnlinkLogCallback()
 	{
-		Application.RegisterLogCallback( null );
+		if ( Instance == this )
+			Application.RegisterLogCallback( null );
 	}
 		
 	

@@ -897,7 +897,7 @@ public class GameManager : MonoBehaviour
     public void OpenMoreGamesLink()
     {
         GoogleAnalytics.Instance.LogEvent("Special Buttons", "More Games");
-        Application.OpenURL("https://play.google.com/store/apps/developer?id=Example+Developer");
+        Application.OpenURL(MoreGamesURL);
     }
 
     public void OpenRateLink()

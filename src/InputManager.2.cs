@@ -453,7 +453,7 @@ public class InputManager : MonoBehaviour {
     /// call, so call once per frame; a second call in the same frame returns false.
     /// </summary>
     public bool GetMenuConfirm() {
-        bool Value = (GetControllerInputValue("btn_start") > 0 || GetControllerInputValue("btn_bottom") > 0 || GetKey((KeyCode)10));
+        bool Value = (GetControllerInputValue("btn_start") > 0 || GetControllerInputValue("btn_bottom") > 0 || GetKey(KeyCode.Return));
         if (Value != LastMenuConfirm) {
             LastMenuConfirm = Value;
             return Value;

@@ -20,8 +20,11 @@ public class LimitRenderDistance : MonoBehaviour {
 			// One slot per layer; a layer left at 0 is culled at the camera's far clip plane.
 			float[] Distances = new float[32];
 			for(int i = 0; i < RenderLimitData.Count; i++) {
-				// An unknown layer name gives -1 from NameToLayer, and indexing with it throws.
-				Distances[LayerMask.NameToLayer(RenderLimitData[i].LayerName)] = RenderLimitData[i].RenderDistance;
+				// An unknown layer name gives -1 from NameToLayer and is skipped.
+				int Layer = LayerMask.NameToLayer(RenderLimitData[i].LayerName);
+				if(Layer >= 0) {
+					Distances[Layer] = RenderLimitData[i].RenderDistance;
+				}
 			}
 			SelfCamera.layerCullDistances = Distances;
 		} else {

@@ -103,23 +103,25 @@ public class MessagePopupManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// The callback runs before cleanup hides the popup. Both stored callbacks are then dropped, so
-    /// each runs at most once per message.
+    /// Cleanup hides the popup and drops both stored callbacks before the chosen one runs, so each
+    /// runs at most once per message and a popup it opens stays shown.
     /// </summary>
     public void OnYesClick() {
-        if (StoredYesFunction != null) {
-            StoredYesFunction();
-        }
+        CallbackFunction Y = StoredYesFunction;
         // Clean up.
         CleanupStoredFunctions();
+        if (Y != null) {
+            Y();
+        }
     }
 
     public void OnNoClick() {
-        if (StoredNoFunction != null) {
-            StoredNoFunction();
-        }
+        CallbackFunction N = StoredNoFunction;
         // Clean up.
         CleanupStoredFunctions();
+        if (N != null) {
+            N();
+        }
     }
 
     private void CleanupStoredFunctions() {

@@ -206,14 +206,14 @@ public class MissionManager : MonoBehaviour
 				MissionBriefContainer.alpha -= Time.deltaTime;
 			}
 
-			if(IsObjectMeterWantedVisible && ObjectiveMeterContainer.alpha < 1f)
+			if(IsObjectMeterWantedVisible && (ActiveMissionData.MissionType == MissionTypes.FollowFar ? SpookMeterObjectiveMeterContainer : ObjectiveMeterContainer).alpha < 1f)
 			{
 				if (ActiveMissionData.MissionType == MissionTypes.FollowFar)
 					SpookMeterObjectiveMeterContainer.alpha += Time.deltaTime;
 				else
 					ObjectiveMeterContainer.alpha += Time.deltaTime;
 			}
-			else if(!IsObjectMeterWantedVisible && ObjectiveMeterContainer.alpha > 0f)
+			else if(!IsObjectMeterWantedVisible && (ActiveMissionData.MissionType == MissionTypes.FollowFar ? SpookMeterObjectiveMeterContainer : ObjectiveMeterContainer).alpha > 0f)
 			{
 				if (ActiveMissionData.MissionType == MissionTypes.FollowFar)
 					SpookMeterObjectiveMeterContainer.alpha -= Time.deltaTime;

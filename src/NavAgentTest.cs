@@ -144,7 +144,7 @@ public class NavAgentTest : MonoBehaviour {
             }
             // Turns toward InputHorizontal * MaxSteer, scaled by a factor clamped to
             // MaxSteerLimit..1, at most 50 degrees per second.
-            wheel.steerAngle = Mathf.MoveTowardsAngle(wheel.steerAngle, (InputHorizontal * MaxSteer) * Mathf.Clamp((((SpeedPercent  - SpeedPercentLimitSteer) * (1.0f / (1.0f - SpeedPercentLimitSteer)))) - 1.0f, MaxSteerLimit, 1.0f), 50.0f * Time.deltaTime);
+            wheel.steerAngle = Mathf.MoveTowardsAngle(wheel.steerAngle, (InputHorizontal * MaxSteer) * Mathf.Clamp(1.0f - (((SpeedPercent  - SpeedPercentLimitSteer) * (1.0f / (1.0f - SpeedPercentLimitSteer)))), MaxSteerLimit, 1.0f), 50.0f * Time.deltaTime);
             if (IsHandbrakeActive) {
                 WheelFrictionCurve fFriction = wheel.forwardFriction;
                 // Stiffness is divided by Slip: 1 keeps the configured grip, and 3 leaves a third
@@ -184,7 +184,7 @@ public class NavAgentTest : MonoBehaviour {
                 }
             } else {
                 wheel.brakeTorque = InputBrake * ForceAmount;
-                Slip = Mathf.Lerp(Slip, 3.0f, InputAcceleration * 0.9f);
+                Slip = Mathf.Lerp(Slip, 3.0f, Mathf.Abs(InputAcceleration) * 0.9f);
             }
          
             WheelFrictionCurve fFriction = wheel.forwardFriction;
@@ -252,7 +252,7 @@ public class NavAgentTest : MonoBehaviour {
 
         for (int i = 0; i < WheelTransforms.Length; i++) {
             // InitialWheelRotations holds four entries, so WheelTransforms must not have more.
-            InitialWheelRotations[i] = WheelTransforms[0].localEulerAngles;
+            InitialWheelRotations[i] = WheelTransforms[i].localEulerAngles;
         }
 
         CachedMissionData = MissionManager.Instance.GetMissionData();
@@ -292,9 +292,9 @@ public class NavAgentTest : MonoBehaviour {
 
                     float BestRaycastValue = RaycastHorizontalStep * (1.0f - (RaycastHitDistance[i] / 15.0f));
                     if (StepSign == -1.0f) {
-                        BestRaycastValue = Mathf.Clamp(RaycastHorizontalStep, StepSign, 0.0f);
+                        BestRaycastValue = Mathf.Clamp(BestRaycastValue, StepSign, 0.0f);
                     } else {
-                        BestRaycastValue = Mathf.Clamp(RaycastHorizontalStep, 0.0f, StepSign);
+                        BestRaycastValue = Mathf.Clamp(BestRaycastValue, 0.0f, StepSign);
                     }
 
 
@@ -497,7 +497,7 @@ public class NavAgentTest : MonoBehaviour {
         WheelTransforms[0].localRotation = Quaternion.Lerp(WheelTransforms[0].localRotation, Quaternion.Euler(WantedRotation), Time.deltaTime * 5);
 
         if (WheelTransforms.Length >= 4) {
-            WantedRotation = new Vector3(WheelTransforms[0].localEulerAngles.x, InitialWheelRotations[1].y +  InputHorizontal * MaxSteer, 0.0f);
+            WantedRotation = new Vector3(WheelTransforms[1].localEulerAngles.x, InitialWheelRotations[1].y +  InputHorizontal * MaxSteer, 0.0f);
             WheelTransforms[1].localRotation = Quaternion.Lerp(WheelTransforms[1].localRotation, Quaternion.Euler(WantedRotation), Time.deltaTime * 5);
         }
 

@@ -23,7 +23,7 @@ public class RemoveAllComponentsFromChildren : MonoBehaviour
 
 	private void RemoveComponents(GameObject Target)
 	{
-		Component[] componentChildren = Target.GetComponentsInChildren<Component>();
+		Component[] componentChildren = Target.GetComponentsInChildren<Component>(true);
 		
 		foreach (Component child in componentChildren)
 		{

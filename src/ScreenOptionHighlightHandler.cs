@@ -114,7 +114,7 @@ public class ScreenOptionHighlightHandler : MonoBehaviour
 				SelectedID = SelectedID - 1 < 0 ? Buttons.Count - 1 : SelectedID - 1;
 				ChangeSelection();
 			}
-			else if (ConfirmButton)
+			else if (ConfirmButton && SelectedID >= 0)
 			{
 				// Screen can tell us what sort of button we are
 				// so it can fire the correct event

@@ -123,7 +123,7 @@ public class Skidmarks : MonoBehaviour
 		// A lastIndex of -1 starts a new strip and gets no edges of its own.
 		if(skid.lastIndex != -1) 
 		{
-			MarkSection lastSkid = SkidmarkData[LastSkidmarkUID-2];
+			MarkSection lastSkid = SkidmarkData[skid.lastIndex];
 			
 			Vector3 dir         = skid.pos - lastSkid.pos;
 			// Crossing travel with the normal gives the sideways axis. A width of 0.275 puts each

@@ -172,6 +172,7 @@ public class SoundManager : MonoBehaviour
         SoundSource.loop = Loop;
         SoundSource.pitch = Pitch;
         SoundSource.volume = Volume;
+        SoundSource.Play();
     }
 
     public void StopSound(SoundList RequestedSound)
@@ -226,7 +227,7 @@ public class SoundManager : MonoBehaviour
 		{
 			PlaySound(RequestedSound, Pitch, 0.0f, Loop);
 		}
-		StartCoroutine(FadeAudio(RequestedSound, false));
+		StartCoroutine(FadeAudio(RequestedSound, false, false, Volume));
 	}
 
 	public Directions GetWantedFadeDirection(SoundList RequestedSound)
@@ -234,16 +235,16 @@ public class SoundManager : MonoBehaviour
 		return WantedFadeDirection[(int)RequestedSound];
 	}
 
-	IEnumerator FadeAudio(SoundList RequestedSound, bool FadeOut = true, bool StopWhenDone = false)
+	IEnumerator FadeAudio(SoundList RequestedSound, bool FadeOut = true, bool StopWhenDone = false, float TargetVolume = 1.0f)
 	{
 		WantedFadeDirection[(int)RequestedSound] = FadeOut ? Directions.Out : Directions.In;
 		var WantedVolume = SourceList[(int)RequestedSound].volume;
 
-		while ((FadeOut && WantedVolume > 0.0f || !FadeOut && WantedVolume < 1.0f) && GetWantedFadeDirection(RequestedSound) == (FadeOut ? Directions.Out : Directions.In))
+		while ((FadeOut && WantedVolume > 0.0f || !FadeOut && WantedVolume < TargetVolume) && GetWantedFadeDirection(RequestedSound) == (FadeOut ? Directions.Out : Directions.In))
 		{
 			WantedVolume += (FadeOut ? -1.0f : 1.0f) * (Time.unscaledDeltaTime * 0.3f);
-			WantedVolume = Mathf.Clamp(WantedVolume, 0.0f, 1.0f);
-			AdjustSound(RequestedSound, 1.0f, WantedVolume);
+			WantedVolume = Mathf.Clamp(WantedVolume, 0.0f, FadeOut ? 1.0f : TargetVolume);
+			AdjustSound(RequestedSound, SourceList[(int)RequestedSound].pitch, WantedVolume);
 
 			yield return null;
 		}

@@ -186,10 +186,10 @@ public class JobTests1 : GameTest
 		Do("wait 1");
 		Assert.Equal("Escort (Near)", Text("ObjectiveText"));
 		Do("key W", "wait 0.1", "unkey W");
-		// The van's sweep sees a traffic car ahead and steers away from it
-		GameObject Car = Object.Instantiate(TrafficLaneManager.Instance.TrafficPrefabs[0], Obj("AIVan(Clone)").transform.position + new Vector3(2, 0, 10), Quaternion.identity);
+		// The van's sweep sees a traffic car ahead and steers away from it, short of full lock while it is far
+		GameObject Car = Object.Instantiate(TrafficLaneManager.Instance.TrafficPrefabs[0], Obj("AIVan(Clone)").transform.position + new Vector3(2, 0, 13), Quaternion.identity);
 		Do("wait 0.25");
-		Assert.NotEqual(0f, Get<NavAgentTest>("AIVan(Clone)").RaycastHorizontalAdjustment);
+		Assert.InRange(Get<NavAgentTest>("AIVan(Clone)").RaycastHorizontalAdjustment, -0.9f, -0.1f);
 		Object.Destroy(Car);
 		MoveTo("Bike0", Obj("AIVan(Clone)").transform.position + Vector3.back * 60);
 		Assert.Equal("Escort (Mid)", Text("ObjectiveText"));

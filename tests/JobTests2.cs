@@ -47,6 +47,11 @@ public class JobTests2 : GameTest
 		Assert.Contains("| [PopupOk: Ok]" + Environment.NewLine, S);
 		Do("tap PopupOk");
 		Assert.DoesNotContain("popup:", Shown());
+		// A Yes callback that opens the next popup leaves it shown
+		MessagePopupManager.Instance.ShowMessage("First", "One", () => MessagePopupManager.Instance.ShowMessage("Second", "Two"), (MessagePopupManager.CallbackFunction)null);
+		Do("tap PopupYes");
+		Assert.Contains("popup: Second | Two", Shown());
+		Do("tap PopupOk");
 
 		// Two bikes unlocked at once: their in-game messages show one after the other
 		FreeRide(0);
@@ -181,6 +186,8 @@ public class JobTests2 : GameTest
 		foreach (char C in "1234223432344234") Do("click " + Corner[C - '0']);
 		Do("wait 0.05");
 		Assert.Contains("gui: Logger active. Click for detailed information.", Shown());
+		// The scene's logger loaded a second time destroys itself and leaves the log to the first
+		new GameObject("DebugLogger").AddComponent<DebugLogger>();
 		Do("gui Clear", "wait 0.05");
 		for (int i = 0; i < 6; i++) Do("hit Bollard0 Crate0 1");
 		string S = Shown();
@@ -326,8 +333,8 @@ public class JobTests2 : GameTest
 		Assert.DoesNotContain("no such menu entry", L);
 		Assert.Equal(3, Props.UnfreezeRigidbodies.Length);
 		Assert.Contains("Child components removed!", L);
-		Assert.Empty(Obj("Cleaner0").GetComponentsInChildren<Collider>());
-		Assert.Empty(Obj("Cleaner0").GetComponentsInChildren<MeshRenderer>());
+		Assert.Empty(Obj("Cleaner0").GetComponentsInChildren<Collider>(true));
+		Assert.Empty(Obj("Cleaner0").GetComponentsInChildren<MeshRenderer>(true));
 		Assert.NotNull(Obj("Cleaner0").GetComponent<RemoveAllComponentsFromChildren>());
 		// A spawn above the street and the pickups are put onto it (its top at y 0.05)
 		Assert.Equal(0.05f, Obj("FreeSpawn0").transform.position.y, 4);
