@@ -206,14 +206,15 @@ public class MissionManager : MonoBehaviour
 				MissionBriefContainer.alpha -= Time.deltaTime;
 			}
 
-			if(IsObjectMeterWantedVisible && (ActiveMissionData.MissionType == MissionTypes.FollowFar ? SpookMeterObjectiveMeterContainer : ObjectiveMeterContainer).alpha < 1f)
+			UIWidget ShownMeter = ActiveMissionData.MissionType == MissionTypes.FollowFar ? SpookMeterObjectiveMeterContainer : ObjectiveMeterContainer;
+			if(IsObjectMeterWantedVisible && ShownMeter.alpha < 1f)
 			{
 				if (ActiveMissionData.MissionType == MissionTypes.FollowFar)
 					SpookMeterObjectiveMeterContainer.alpha += Time.deltaTime;
 				else
 					ObjectiveMeterContainer.alpha += Time.deltaTime;
 			}
-			else if(!IsObjectMeterWantedVisible && (ActiveMissionData.MissionType == MissionTypes.FollowFar ? SpookMeterObjectiveMeterContainer : ObjectiveMeterContainer).alpha > 0f)
+			else if(!IsObjectMeterWantedVisible && ShownMeter.alpha > 0f)
 			{
 				if (ActiveMissionData.MissionType == MissionTypes.FollowFar)
 					SpookMeterObjectiveMeterContainer.alpha -= Time.deltaTime;

@@ -243,7 +243,7 @@ public class SoundManager : MonoBehaviour
 		while ((FadeOut && WantedVolume > 0.0f || !FadeOut && WantedVolume < TargetVolume) && GetWantedFadeDirection(RequestedSound) == (FadeOut ? Directions.Out : Directions.In))
 		{
 			WantedVolume += (FadeOut ? -1.0f : 1.0f) * (Time.unscaledDeltaTime * 0.3f);
-			WantedVolume = Mathf.Clamp(WantedVolume, 0.0f, FadeOut ? 1.0f : TargetVolume);
+			WantedVolume = Mathf.Clamp(WantedVolume, 0.0f, TargetVolume);
 			AdjustSound(RequestedSound, SourceList[(int)RequestedSound].pitch, WantedVolume);
 
 			yield return null;
