@@ -35,7 +35,7 @@ public class AIBikeAnimation : MonoBehaviour {
 		SelfRotation = Player.localRotation;
 
 		// False keeps the limbs kinematic with colliders off, so the Animator alone moves them.
-		DisableRagdoll(false);
+		SetRagdollActive(false);
 
 		BikeRigidbody = SelfBike.GetComponent<Rigidbody>();
 
@@ -49,7 +49,7 @@ public class AIBikeAnimation : MonoBehaviour {
 		CrashSound.GetComponent<AudioSource>().Play();
 		Player.SetParent(null);
 
-		DisableRagdoll(true);
+		SetRagdollActive(true);
 		SelfAnimator.enabled = false;
 	
 		BikeScript.Crashed = true;
@@ -101,17 +101,14 @@ public class AIBikeAnimation : MonoBehaviour {
 	/// True makes the limbs physics bodies with colliders. False makes them kinematic with
 	/// colliders off. Depenetration is capped at 1 so overlapping limbs are not flung apart.
 	/// </summary>
-	void DisableRagdoll (bool Active) {
-		Rigidbody[] bodies = Player.GetComponentsInChildren<Rigidbody>();
-
-		foreach (Rigidbody rb in bodies) {
+	void SetRagdollActive (bool Active) {
+		foreach (Rigidbody rb in Player.GetComponentsInChildren<Rigidbody>()) {
 			rb.maxDepenetrationVelocity = 1;
 			rb.isKinematic = !Active;
 		}
 
-		var Cols = Player.GetComponentsInChildren<Collider>();
-		foreach (var C in Cols) {
-			C.enabled = Active;
+		foreach (var Col in Player.GetComponentsInChildren<Collider>()) {
+			Col.enabled = Active;
 		}
 
 	}

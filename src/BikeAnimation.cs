@@ -49,7 +49,7 @@ public class BikeAnimation : MonoBehaviour
 		SelfPosition = Player.localPosition;
 		SelfRotation = Player.localRotation;
 
-		DisableRagdoll(false);
+		SetRagdollActive(false);
 	}
 
 	void LateUpdate()
@@ -111,7 +111,7 @@ public class BikeAnimation : MonoBehaviour
 		CrashSound.Play();
 		Player.SetParent(null);
 
-		DisableRagdoll(true);
+		SetRagdollActive(true);
 		SelfAnimator.enabled = false;
 
 		BikeScript.Crashed = true;
@@ -140,7 +140,7 @@ public class BikeAnimation : MonoBehaviour
 		Player.localPosition = SelfPosition;
 		Player.localRotation = SelfRotation;
 
-		DisableRagdoll(false);
+		SetRagdollActive(false);
 		SelfAnimator.enabled = true;
 		BikeScript.Crashed = false;
 	}
@@ -149,7 +149,7 @@ public class BikeAnimation : MonoBehaviour
 	/// <summary>
 	/// True makes the limbs physics bodies with colliders, false kinematic with colliders off.
 	/// </summary>
-	void DisableRagdoll(bool Active)
+	void SetRagdollActive(bool Active)
 	{
 		foreach (Rigidbody Body in Player.GetComponentsInChildren<Rigidbody>())
 		{

@@ -18,7 +18,7 @@ public class CrashCollisionHandler : MonoBehaviour
 			// A PlayerWontFallOff collider still counts as ground but never starts a crash; the
 			// Street and PlayerEasierFallOff tags are passed as flags.
 			if ( AffectedCollider.tag != "PlayerWontFallOff" )
-				SelfBikeAnimation.OnBikeCrash( (AffectedCollider.tag == "Street") ? true : false, CollisionData, (AffectedCollider.tag == "PlayerEasierFallOff") ? true : false );
+				SelfBikeAnimation.OnBikeCrash( AffectedCollider.tag == "Street", CollisionData, AffectedCollider.tag == "PlayerEasierFallOff" );
 			
 			++TotalWorldCollisions;
 		}
@@ -40,6 +40,6 @@ public class CrashCollisionHandler : MonoBehaviour
 	private void Update()
 	{
 		// Grounded while at least one world collider overlaps.
-		SelfBikeControl.BikeTouchingGround = ( TotalWorldCollisions > 0 ) ? true : false;
+		SelfBikeControl.BikeTouchingGround = TotalWorldCollisions > 0;
 	}
 }

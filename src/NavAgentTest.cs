@@ -262,15 +262,15 @@ public class NavAgentTest : MonoBehaviour {
     }
 
     private void DoAIInputCalculations(Vector3 FromPos, Vector3 TargetPos, out float Distance) {
-        Vector2 Cross = new Vector2(FromPos.x, FromPos.z) - new Vector2(TargetPos.x, TargetPos.z);
-        float Degrees = Mathf.Atan2(Cross.y, Cross.x) * Mathf.Rad2Deg + (transform.localEulerAngles.y - 90.0f);
+        Vector2 TargetToSelf = new Vector2(FromPos.x, FromPos.z) - new Vector2(TargetPos.x, TargetPos.z);
+        float Degrees = Mathf.Atan2(TargetToSelf.y, TargetToSelf.x) * Mathf.Rad2Deg + (transform.localEulerAngles.y - 90.0f);
         Degrees = -FixDegrees(Degrees);
         Distance = Vector3.Distance(FromPos, TargetPos);
 
         RaycastSpeedAdjustment = 1.0f;
 
         float RaycastHorizontalVal = 0.0f;        
-        bool TestBool = false;
+        bool IsObstacleNear = false;
         for (int i = 0; i < RaycastHitDistance.Count; i++) {
             if (RaycastHitDistance[i] < 0.0f) {
                 continue;
@@ -310,7 +310,7 @@ public class NavAgentTest : MonoBehaviour {
                             RaycastSpeedAdjustment = 0.0f;
                         }
                     }
-                    TestBool = RaycastHitDistance[i] <= 10.0f;
+                    IsObstacleNear = RaycastHitDistance[i] <= 10.0f;
 
                     float BestRaycastValue = RaycastHorizontalStep * (1.0f - ((RaycastHitDistance[i] / 15.0f) / 2));
 
@@ -322,7 +322,7 @@ public class NavAgentTest : MonoBehaviour {
         // Two seconds of blocked or stalled driving starts reversing for 5 seconds, renewed while
         // still blocked. When it ends, the timer drops to -8, so ten seconds must pass before the
         // next reversal.
-        if (RaycastSpeedAdjustment < 0.0f || TestBool || (InputAcceleration >= 0.1f && Mathf.Abs(Speed) < 5.0f)) {
+        if (RaycastSpeedAdjustment < 0.0f || IsObstacleNear || (InputAcceleration >= 0.1f && Mathf.Abs(Speed) < 5.0f)) {
             WantToReverseTimer += Time.deltaTime;
             if (WantToReverseTimer >= 2.0f) {
                 WantToReverse = true;
@@ -343,9 +343,7 @@ public class NavAgentTest : MonoBehaviour {
 
         // A 45-degree heading error gives full steering lock. Obstacle avoidance is ignored while
         // reversing.
-        float StepResult = Mathf.Clamp((Degrees / 45.0f) + ((WantToReverse  ? 0.0f : RaycastHorizontalAdjustment) * 1.0f), -1.0f, 1.0f);
-
-        InputHorizontal = StepResult;
+        InputHorizontal = Mathf.Clamp((Degrees / 45.0f) + ((WantToReverse  ? 0.0f : RaycastHorizontalAdjustment) * 1.0f), -1.0f, 1.0f);
         if (!WantToReverse) {
             RaycastSpeedAdjustment = Mathf.Clamp(RaycastSpeedAdjustment, 0.1f, 1.0f);
             // Throttle falls with steering and speed: full lock at half MaxSpeed gives zero. Above
@@ -502,7 +500,7 @@ public class NavAgentTest : MonoBehaviour {
         }
 
         // Triggers when the car is above 30 mph and the AI demands full reverse.
-        IsHandbrakeActive = Speed > 30.0f && InputAcceleration == -1.0f ? true : false;
+        IsHandbrakeActive = Speed > 30.0f && InputAcceleration == -1.0f;
         //Brake
         InputBrake = IsHandbrakeActive ? 1.0f : InputManager.Instance.GetHandbrake();
 
@@ -548,19 +546,19 @@ public class NavAgentTest : MonoBehaviour {
         for(int i = 0; i < ws.Length; i += 2) {
             // GetGroundHit returns true when the wheel touches ground. Force is applied only to
             // touching wheels.
-            bool InAir = ws[i].GetGroundHit(out hit);
-            if(InAir)
+            bool GroundedL = ws[i].GetGroundHit(out hit);
+            if(GroundedL)
                 travelL = (-ws[i].transform.InverseTransformPoint(hit.point).y - ws[i].radius) / ws[i].suspensionDistance;
 
-            bool InAirR = ws[i + 1].GetGroundHit(out hit);
-            if(InAirR)
+            bool GroundedR = ws[i + 1].GetGroundHit(out hit);
+            if(GroundedR)
                 travelR = (-ws[i + 1].transform.InverseTransformPoint(hit.point).y - ws[i + 1].radius) / ws[i + 1].suspensionDistance;
 
             float antiRollForce = (travelL - travelR) * 100.0f;
 
-            if(InAir)
+            if(GroundedL)
                 SelfRigidbody.AddForceAtPosition(ws[i].transform.up * -antiRollForce, ws[i].transform.position);
-            if(InAirR)
+            if(GroundedR)
                 SelfRigidbody.AddForceAtPosition(ws[i + 1].transform.up * antiRollForce, ws[i + 1].transform.position);
         }
     }

@@ -23,13 +23,11 @@ public class RemoveAllComponentsFromChildren : MonoBehaviour
 
 	private void RemoveComponents(GameObject Target)
 	{
-		Component[] componentChildren = Target.GetComponentsInChildren<Component>(true);
-		
-		foreach (Component child in componentChildren)
+		foreach (Component Comp in Target.GetComponentsInChildren<Component>(true))
 		{
-			if (!(child is Transform) && !(child is RemoveAllComponentsFromChildren))
+			if (!(Comp is Transform) && !(Comp is RemoveAllComponentsFromChildren))
 			{
-				DestroyImmediate(child);
+				DestroyImmediate(Comp);
 			}
 		}
 	}

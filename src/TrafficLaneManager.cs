@@ -117,7 +117,7 @@ public class TrafficLaneManager : MonoBehaviour
 		Vector3 To = Map.Waypoints[Lane.WaypointIds[NextPoint]];
 
 		TrafficCar Traffic = new TrafficCar();
-		Traffic.Car = ((GameObject)Instantiate(TrafficPrefabs[AllowedPrefabs[Random.Range(0, AllowedPrefabs.Count)]], Vector3.Lerp(From, To, Random.value), Quaternion.LookRotation(To - From))).transform;
+		Traffic.Car = Instantiate(TrafficPrefabs[AllowedPrefabs[Random.Range(0, AllowedPrefabs.Count)]], Vector3.Lerp(From, To, Random.value), Quaternion.LookRotation(To - From)).transform;
 		Traffic.Waypoints = Map.Waypoints;
 		Traffic.Lane = Lane;
 		Traffic.NextPoint = NextPoint;

@@ -68,7 +68,7 @@ public class UnfreezeOnCollision : MonoBehaviour {
 			SelfCollider.enabled = true;
 			SelfRigidbody.isKinematic = false;
 		} else {
-			SelfRigidbody.interpolation = RigidbodyInterpolation.Interpolate;;
+			SelfRigidbody.interpolation = RigidbodyInterpolation.Interpolate;
 		}
 	}
 
