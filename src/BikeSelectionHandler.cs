@@ -238,7 +238,7 @@ public class BikeSelectionHandler : MonoBehaviour
 		
 		// UnlockTimestamp counts seconds after EpochStart and is shown in local time; a negative
 		// value hides the unlock line.
-		System.DateTime UnlockDate = GameManager.Instance.EpochStart.AddSeconds((double)SaveDataManager.Instance.PlayerVehicleData[ActiveSelectedID].UnlockTimestamp).ToLocalTime();
+		System.DateTime UnlockDate = GameManager.Instance.EpochStart.AddSeconds(SaveDataManager.Instance.PlayerVehicleData[ActiveSelectedID].UnlockTimestamp).ToLocalTime();
 		string UnlockDateString = SaveDataManager.Instance.PlayerVehicleData[ActiveSelectedID].UnlockTimestamp < 0 ? string.Empty : UnlockDate.ToString( "MMM dd yyyy" );
 		
 		// The touch and controller labels differ only in wording; keep both blocks in step when

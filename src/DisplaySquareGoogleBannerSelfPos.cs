@@ -35,8 +35,8 @@ public class DisplaySquareGoogleBannerSelfPos : MonoBehaviour
 		SelfWidget.topAnchor.Set(StoredAlignmentAnchors.y, 0);
 		SelfWidget.UpdateAnchors();
 
-		SelfWidget.width = Mathf.RoundToInt((300 * UIMain.pixelSizeAdjustment) * (ScrDPI / 160));
-		SelfWidget.height = Mathf.RoundToInt((250 * UIMain.pixelSizeAdjustment) * (ScrDPI / 160));
+		SelfWidget.width = Mathf.RoundToInt((AdSize.MediumRectangle.Width * UIMain.pixelSizeAdjustment) * (ScrDPI / 160));
+		SelfWidget.height = Mathf.RoundToInt((AdSize.MediumRectangle.Height * UIMain.pixelSizeAdjustment) * (ScrDPI / 160));
 
 		StartCoroutine(CalculateAdPosition());
 	}
@@ -50,7 +50,7 @@ public class DisplaySquareGoogleBannerSelfPos : MonoBehaviour
 
 		Bounds SelfBounds = NGUIMath.CalculateAbsoluteWidgetBounds(SelfWidget.transform);
 		Vector3 ScreenPoint = SelfUICamera.WorldToScreenPoint(new Vector3(SelfBounds.min.x, SelfBounds.max.y, 0));
-		Vector3 RemainingScreenPoint = SelfUICamera.WorldToScreenPoint(SelfBounds.min);
+		Vector3 BottomLeftScreenPoint = SelfUICamera.WorldToScreenPoint(SelfBounds.min);
 
 		int xPos = Mathf.RoundToInt(ScreenPoint.x / (ScrDPI / 160));
 		int yPos = Mathf.RoundToInt((ScrHeight - ScreenPoint.y) / (ScrDPI / 160));

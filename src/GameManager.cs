@@ -57,14 +57,14 @@ public class GameManager : MonoBehaviour
     public Camera NGUIUICamera;
     #endregion
 
-    private bool TouchModeFirstObjRef;
+    private bool TouchModeFirstObjActive;
     public void SetTouchUIMode()
     {
 
         if (ControllerInputToggleObjects.Count <= 0)
             return;
 
-        if (ControllerInputToggleObjects[2].activeSelf == TouchModeFirstObjRef)
+        if (ControllerInputToggleObjects[2].activeSelf == TouchModeFirstObjActive)
             return;
 
         for (int ObjIDX = 0; ObjIDX < ControllerInputToggleObjects.Count; ObjIDX++)
@@ -82,12 +82,12 @@ public class GameManager : MonoBehaviour
         if (ControllerInputToggleObjects.Count <= 0)
             return;
 
-        if (ControllerInputToggleObjects[2].activeSelf != TouchModeFirstObjRef)
+        if (ControllerInputToggleObjects[2].activeSelf != TouchModeFirstObjActive)
             return;
 
         for (int ObjIDX = 0; ObjIDX < ControllerInputToggleObjects.Count; ObjIDX++)
         {
-            ControllerInputToggleObjects[ObjIDX].SetActive(ObjIDX == 9 ? true : false);
+            ControllerInputToggleObjects[ObjIDX].SetActive(ObjIDX == 9);
         }
 
     }
@@ -102,7 +102,7 @@ public class GameManager : MonoBehaviour
 
         if (ControllerInputToggleObjects.Count > 0)
         {
-            TouchModeFirstObjRef = ControllerInputToggleObjects[0].activeSelf;
+            TouchModeFirstObjActive = ControllerInputToggleObjects[0].activeSelf;
         }
 
     }

@@ -119,7 +119,7 @@ public class InputManager : MonoBehaviour {
     }
     #endregion
 
-    #region Str controller methods.
+    #region Controller methods.
     /// <summary>
     /// Rebuilds ConnectedControllers in the same order as GetJoystickNames, so Update can compare
     /// by index. Names are stored lowercased, and both the Contains checks and Update's comparison
@@ -307,7 +307,7 @@ public class InputManager : MonoBehaviour {
     /// nothing reads 0.
     /// </summary>
     public float GetControllerInputValue(string ButtonName) {
-        float From0To1 = 0;
+        float InputValue = 0;
         float[] Results = new float[]{};
 
         if (ControllerInputCache.ContainsKey(ButtonName) == false) {
@@ -330,14 +330,14 @@ public class InputManager : MonoBehaviour {
             }
 
             // Now get the maximum and cache it.
-            From0To1 = Mathf.Max(Results);
-            ControllerInputCache.Add(ButtonName, From0To1);
+            InputValue = Mathf.Max(Results);
+            ControllerInputCache.Add(ButtonName, InputValue);
         } else {
             // Already cached from somewhere else.
-            ControllerInputCache.TryGetValue(ButtonName, out From0To1);
+            ControllerInputCache.TryGetValue(ButtonName, out InputValue);
         }
         
-        return From0To1;
+        return InputValue;
     }
 
     /// <summary>
@@ -502,9 +502,7 @@ public class InputManager : MonoBehaviour {
     }
 
     public float GetHandbrake() {
-        float HandbrakeVal = GetControllerInputValue("left_bumper");
-
-        return HandbrakeVal;
+        return GetControllerInputValue("left_bumper");
     }
 
     /// <summary>
@@ -512,14 +510,12 @@ public class InputManager : MonoBehaviour {
     /// </summary>
     public float GetWheelie() {
         float Value = GetControllerInputValue("left_analog_vertical");
-        float Value2 = GetAxis("Lean_TouchInput");
-        return (Mathf.Approximately(Value2, 0)) ? Value : Value2;
+        float TouchValue = GetAxis("Lean_TouchInput");
+        return (Mathf.Approximately(TouchValue, 0)) ? Value : TouchValue;
     }
 
     public float GetNitro() {
-        float NitroValue = GetControllerInputValue("right_bumper");
-
-        return NitroValue;
+        return GetControllerInputValue("right_bumper");
     }
 
     /// <summary>
@@ -540,9 +536,9 @@ public class InputManager : MonoBehaviour {
             Value += ValueRightDpad;
         }
 
-        float Value2 = GetAxis("Horizontal_TouchInput");
+        float TouchValue = GetAxis("Horizontal_TouchInput");
 
-        return (Mathf.Approximately(Value2, 0)) ? Value : Value2;
+        return (Mathf.Approximately(TouchValue, 0)) ? Value : TouchValue;
     }
     #endregion
 

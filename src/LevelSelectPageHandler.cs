@@ -94,7 +94,7 @@ public class LevelSelectPageHandler : MonoBehaviour
 		}
 		else
 		{
-			Debug.LogError("The LevelSelect ScreenOptionHandlerHighlighter should be setup with 10 list items" +
+			Debug.LogError("The LevelSelect ScreenOptionHighlightHandler should be setup with 10 list items" +
 				" ready for the buttons to be added at runtime!");
 		}
     }

@@ -237,8 +237,8 @@ public class MissionManager : MonoBehaviour
 				if (ClosestCollectable >= 0)
 				{
 					Vector3 ActivePlayerPosition = VehicleManager.Instance.GetActiveVehicle().BikeScript.transform.position;
-					float MapSize = VehicleManager.Instance.GetActiveVehicle().BikeScript.MapSize / 2f;
-					if (ActivePlayerPosition.z < (MapSize - 300f) && ActivePlayerPosition.z > (-MapSize + 300f))
+					float HalfMapSize = VehicleManager.Instance.GetActiveVehicle().BikeScript.MapSize / 2f;
+					if (ActivePlayerPosition.z < (HalfMapSize - 300f) && ActivePlayerPosition.z > (-HalfMapSize + 300f))
 					{
 						float DistanceToClosestItem = Vector3.Distance(ActivePlayerPosition, ActiveMissionData.ActiveItems[ClosestCollectable].transform.position);
 						if (DistanceToClosestItem >= 300f)
@@ -488,7 +488,7 @@ public class MissionManager : MonoBehaviour
 						ActiveMissionData.ActiveItems.Clear();
 					for (int i = 0; i < ActiveMissionData.ItemSpawnLocations.Count; i++)
 					{
-						ActiveMissionData.ActiveItems.Add((GameObject)Instantiate(ActiveMissionData.ItemSpawnTemplate[UnityEngine.Random.Range(0, ActiveMissionData.ItemSpawnTemplate.Count)], ActiveMissionData.ItemSpawnLocations[i], Quaternion.identity));
+						ActiveMissionData.ActiveItems.Add(Instantiate(ActiveMissionData.ItemSpawnTemplate[UnityEngine.Random.Range(0, ActiveMissionData.ItemSpawnTemplate.Count)], ActiveMissionData.ItemSpawnLocations[i], Quaternion.identity));
 					}
 				}
 				break;
@@ -501,7 +501,7 @@ public class MissionManager : MonoBehaviour
 						ActiveMissionData.ActiveItems.Clear();
 					for (int i = 0; i < ActiveMissionData.ItemSpawnTemplate.Count; i++)
 					{
-						ActiveMissionData.ActiveItems.Add((GameObject)Instantiate(ActiveMissionData.ItemSpawnTemplate[i], ActiveMissionData.TargetLocation, ActiveMissionData.ItemSpawnTemplate[i].transform.rotation));
+						ActiveMissionData.ActiveItems.Add(Instantiate(ActiveMissionData.ItemSpawnTemplate[i], ActiveMissionData.TargetLocation, ActiveMissionData.ItemSpawnTemplate[i].transform.rotation));
 					}
 				}
 				break;
@@ -510,7 +510,7 @@ public class MissionManager : MonoBehaviour
 			case MissionTypes.Escort:
 				{
 					ArrowContainer.cachedGameObject.SetActive(false);
-					ActiveMissionData.ActiveAIVehicle = ((GameObject)Instantiate(ActiveMissionData.AIVehicleTemplate)).GetComponent<NavAgentTest>();
+					ActiveMissionData.ActiveAIVehicle = Instantiate(ActiveMissionData.AIVehicleTemplate).GetComponent<NavAgentTest>();
 					ActiveMissionData.ActiveAIVehicle.SetVehicleColour(ActiveMissionData.AIVehicleColour);
 					TrafficLaneManager.Instance.SetActiveAIVehicle(ActiveMissionData.ActiveAIVehicle.transform);
 				}
@@ -518,7 +518,7 @@ public class MissionManager : MonoBehaviour
 			case MissionTypes.FollowDestroy:
 				{
 					ArrowContainer.cachedGameObject.SetActive(true);
-					ActiveMissionData.ActiveAIVehicle = ((GameObject)Instantiate(ActiveMissionData.AIVehicleTemplate)).GetComponent<NavAgentTest>();
+					ActiveMissionData.ActiveAIVehicle = Instantiate(ActiveMissionData.AIVehicleTemplate).GetComponent<NavAgentTest>();
 					ActiveMissionData.ActiveAIVehicle.SetVehicleColour(ActiveMissionData.AIVehicleColour);
 					TrafficLaneManager.Instance.SetActiveAIVehicle(ActiveMissionData.ActiveAIVehicle.transform);
 				}
