@@ -91,7 +91,7 @@ public class DebugLogger : MonoBehaviour
 		// Unity keeps one log handler here, so registering replaces any other, and unlinking
 		// clears it for everyone; a second copy being destroyed leaves it to Instance.
 		if ( Instance == this )
-			Application.RegisterLogCallback( HandleHandleLogCallbackhandler );
+			Application.RegisterLogCallback( HandleLogCallback );
 	}
 	
 	
@@ -102,7 +102,7 @@ public class DebugLogger : MonoBehaviour
 	}
 		
 	
-	private void HandleHandleLogCallbackhandler( string inCondition, string inStackTrace, LogType inType )
+	private void HandleLogCallback( string inCondition, string inStackTrace, LogType inType )
 	{
 		// The first occurrence leaves the counter at 0, so with a cutoff of 5 a message is stored
 		// at most 5 times in a row; further repeats are dropped until a different message arrives.
@@ -157,8 +157,8 @@ public class DebugLogger : MonoBehaviour
 
 		if ( Input.GetMouseButtonUp( 0 ) )
 		{
-			float UpperLeftX = Screen.width;
-			float UpperLeftY = Screen.height;
+			float ScreenWidth = Screen.width;
+			float ScreenHeight = Screen.height;
 			
 			float ClickPosX = Input.mousePosition.x;
 			float ClickPosY = Input.mousePosition.y;
@@ -168,23 +168,23 @@ public class DebugLogger : MonoBehaviour
 			
 			// Each tap adds one digit by region, with y measured from the bottom. Taps outside the
 			// bands leave the flags false.
-			if ( ClickPosX > UpperLeftX * 0.5f && ClickPosX < UpperLeftX * 0.75f )
+			if ( ClickPosX > ScreenWidth * 0.5f && ClickPosX < ScreenWidth * 0.75f )
 			{
 				ClickXLeft = true;
 			}
 				
-			if ( ClickPosX > UpperLeftX * 0.75f && ClickPosX < UpperLeftX * 1.0f )
+			if ( ClickPosX > ScreenWidth * 0.75f && ClickPosX < ScreenWidth * 1.0f )
 			{
 				ClickXLeft = false;
 			}
 			
 
-			if ( ClickPosY > UpperLeftY * 0.75f && ClickPosY < UpperLeftY * 1.0f )
+			if ( ClickPosY > ScreenHeight * 0.75f && ClickPosY < ScreenHeight * 1.0f )
 			{
 				clickYBTM = false;
 			}
 			
-			if ( ClickPosY > UpperLeftY * 0.5f && ClickPosY < UpperLeftY * 0.75f )
+			if ( ClickPosY > ScreenHeight * 0.5f && ClickPosY < ScreenHeight * 0.75f )
 			{
 				clickYBTM = true;
 			}

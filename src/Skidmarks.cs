@@ -128,17 +128,17 @@ public class Skidmarks : MonoBehaviour
 			Vector3 dir         = skid.pos - lastSkid.pos;
 			// Crossing travel with the normal gives the sideways axis. A width of 0.275 puts each
 			// edge 0.1375 from the centre.
-			Vector3 runningtest = Vector3.Cross(dir, normal).normalized;
+			Vector3 sideDir = Vector3.Cross(dir, normal).normalized;
 			
-			skid.posl = skid.pos + runningtest * width * 0.5f;
-			skid.posr = skid.pos - runningtest * width * 0.5f;
-			skid.tangent = new Vector4(runningtest.x,runningtest.y,runningtest.z, 1);
+			skid.posl = skid.pos + sideDir * width * 0.5f;
+			skid.posr = skid.pos - sideDir * width * 0.5f;
+			skid.tangent = new Vector4(sideDir.x,sideDir.y,sideDir.z, 1);
 			
 			// A strip start had no direction, so it takes this point's edges and tangent.
 			if(lastSkid.lastIndex == -1) {
 				lastSkid.tangent = skid.tangent;
-				lastSkid.posl = skid.pos + runningtest * width * 0.5f;
-				lastSkid.posr = skid.pos - runningtest * width * 0.5f;
+				lastSkid.posl = skid.pos + sideDir * width * 0.5f;
+				lastSkid.posr = skid.pos - sideDir * width * 0.5f;
 			}
 		}
 		
